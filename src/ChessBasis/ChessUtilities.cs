@@ -20,6 +20,12 @@ public static class ChessUtilities
    public static PawnPromotion PawnPromotionFromChar(char c) => PawnPromotionHelper.Get(c);
 
    /// <summary>
+   /// A move in UCI form ("e2e4", "e7e8q") for player.
+   /// </summary>
+   public static Move MoveFromUci(string uci, Player player)
+      => new(Feld.Create(uci[..2]), Feld.Create(uci.Substring(2, 2)), player, uci.Length > 4 ? PawnPromotionFromChar(uci[4]) : null);
+
+   /// <summary>
    /// Pawn 1, knight and bishop 3, rook 5, queen 9, for both sides together.
    /// </summary>
    public static int MaterialCount(string fen)

@@ -5,7 +5,6 @@ namespace WelmeTor
     /// <summary>
     /// A string map kept as "key=value" lines. A missing key reads as null.
     /// </summary>
-    [Serializable]
     public class Diss : Dictionary<string, string>
     {
         public Diss()

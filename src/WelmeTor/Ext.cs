@@ -48,16 +48,25 @@ namespace WelmeTor
         public static string ToDebug(this object[] objects) => string.Join(", ", objects.Select(o => o?.ToString() ?? "null"));
 
         /// <summary>
-        /// Copies the object and all objects of [Serializable] types that it reaches; objects of
-        /// other types, such as providers and pages, are shared with the copy.
+        /// Copies the object and every object that it reaches whose type, or a base type other than
+        /// object, is [Serializable] (lists, maps, arrays, levels, puzzles); objects of other types,
+        /// such as providers and pages, are shared with the copy.
         /// </summary>
         public static T DeepTClone<T>(this T obj) => (T)DeepClone(obj, new Dictionary<object, object>(ReferenceEqualityComparer.Instance));
+
+        private static bool IsCopied(Type t)
+        {
+            for (; t != null && t != typeof(object); t = t.BaseType)
+                if ((t.Attributes & TypeAttributes.Serializable) != 0)
+                    return true;
+            return false;
+        }
 
         private static readonly MethodInfo memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
 
         private static object DeepClone(object o, Dictionary<object, object> done)
         {
-            if (o == null || o is string || o.GetType().IsPrimitive || o.GetType().IsEnum || (o.GetType().Attributes & TypeAttributes.Serializable) == 0)
+            if (o == null || o is string || o.GetType().IsPrimitive || o.GetType().IsEnum || !IsCopied(o.GetType()))
                 return o;
             if (done.TryGetValue(o, out var copy))
                 return copy;

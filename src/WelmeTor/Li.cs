@@ -5,7 +5,6 @@ namespace WelmeTor
     /// <summary>
     /// The list used throughout the app.
     /// </summary>
-    [Serializable]
     public class Li<T> : List<T>
     {
         public Li()
@@ -22,7 +21,6 @@ namespace WelmeTor
     /// <summary>
     /// A read-only list, made with ToLiro.
     /// </summary>
-    [Serializable]
     public class Liro<T> : ReadOnlyCollection<T>
     {
         public Liro(IList<T> items) : base(items)

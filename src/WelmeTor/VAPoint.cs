@@ -3,7 +3,6 @@ namespace WelmeTor
     /// <summary>
     /// A 2-D vector of ints that changes in place.
     /// </summary>
-    [Serializable]
     public class VAPointI
     {
         public VAPointI(int x, int y)

@@ -4,8 +4,7 @@ namespace Mmss.Tests;
 
 public class ChessRulesTests
 {
-    internal static Move Mv(ChessGame g, string uci)
-        => new(Feld.Create(uci[..2]), Feld.Create(uci.Substring(2, 2)), g.WhoseTurn, uci.Length > 4 ? PawnPromotionHelper.Get(uci[4]) : null);
+    internal static Move Mv(ChessGame g, string uci) => ChessUtilities.MoveFromUci(uci, g.WhoseTurn);
 
     internal static ChessGame Play(string fen, params string[] moves)
     {
