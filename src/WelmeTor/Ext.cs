@@ -57,7 +57,7 @@ namespace WelmeTor
         private static bool IsCopied(Type t)
         {
             for (; t != null && t != typeof(object); t = t.BaseType)
-                if ((t.Attributes & TypeAttributes.Serializable) != 0)
+                if (t.IsDefined(typeof(SerializableAttribute), false))
                     return true;
             return false;
         }
