@@ -60,3 +60,20 @@ internal static class LsFlags
     public const int Unlocked_by_WillKnow = 8;
     public const int Failed = 16;
 }
+
+/// <summary>
+/// A player of an engine game, the human or an engine personality.
+/// </summary>
+public interface IPersonality
+{
+    string Name { get; }
+    int EloBeforeLastGame(Zeitkontrolle.ZkTyp zkTyp);
+    int EloAfterLastGame(Zeitkontrolle.ZkTyp zkTyp);
+}
+
+/// <summary>
+/// The screen of an engine game: MainPage implements it.
+/// </summary>
+internal interface IEngineGameGrafik
+{
+}

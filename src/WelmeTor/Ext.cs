@@ -14,7 +14,10 @@ namespace WelmeTor
         public static IEnumerable<string> SplitToWords(this string s, params char[] separators)
             => s.Split(separators.Length == 0 ? null : separators, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
 
-        public static IEnumerable<string> SplitToLines(this string s) => s.Split('\n').Select(l => l.TrimEnd('\r'));
+        /// <summary>
+        /// The lines that are not blank, without surrounding white space.
+        /// </summary>
+        public static IEnumerable<string> SplitToLines(this string s) => s.Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
 
         public static bool HasFlag(this int flags, int flag) => (flags & flag) == flag;
 
