@@ -45,7 +45,7 @@ class BrettFeld : AbsoluteLayout {
         // Level controls are added before the piece controls, so the piece controls are drawn on
         // top when both are visible.
         Add(boxForLevels);
-        SetLayoutBounds(boxForLevels, new Rect(0, 0, feldSize, feldSize));
+        AbsoluteLayout.SetLayoutBounds(boxForLevels, new Rect(0, 0, feldSize, feldSize));
         labelForLevels = new() {
             HorizontalOptions = LayoutOptions.Center,
             VerticalOptions = LayoutOptions.Center,
@@ -54,7 +54,7 @@ class BrettFeld : AbsoluteLayout {
         };
         labelForLevels.Style = labelForPieces.Style;
         Add(labelForLevels);
-        SetLayoutBounds(labelForLevels, new Rect(bfDelta, bfDelta, fontFeldSize, fontFeldSize));
+        AbsoluteLayout.SetLayoutBounds(labelForLevels, new Rect(bfDelta, bfDelta, fontFeldSize, fontFeldSize));
 
         if (!isForLevelDescription) {
             // Nun aber den Clickevent ordentlich handeln:
@@ -67,10 +67,10 @@ class BrettFeld : AbsoluteLayout {
 
             boxForPieces = new() { Color = Colors.Green };
             Add(boxForPieces);
-            SetLayoutBounds(boxForPieces, new Rect(0, 0, feldSize, feldSize));
+            AbsoluteLayout.SetLayoutBounds(boxForPieces, new Rect(0, 0, feldSize, feldSize));
 
             Add(labelForPieces);
-            SetLayoutBounds(labelForPieces, new Rect(bfDelta, bfDelta, fontFeldSize, fontFeldSize));
+            AbsoluteLayout.SetLayoutBounds(labelForPieces, new Rect(bfDelta, bfDelta, fontFeldSize, fontFeldSize));
         }
         whitePieceColor = (Color)this.FindResource("WhitePieceColor");
         blackPieceColor = (Color)this.FindResource("BlackPieceColor");
@@ -83,13 +83,13 @@ class BrettFeld : AbsoluteLayout {
         this.fontFeldSize = this.labelForPieces.FontSize = fontFeldSize;
         var rBox = new Rect(0, 0, feldSize, feldSize);
         var rLocha = new Rect(bfDelta, bfDelta, fontFeldSize, fontFeldSize);
-        SetLayoutBounds(boxForLevels, rBox);
-        SetLayoutBounds(labelForLevels, rLocha);
+        AbsoluteLayout.SetLayoutBounds(boxForLevels, rBox);
+        AbsoluteLayout.SetLayoutBounds(labelForLevels, rLocha);
         // This must match the constructor's flag; otherwise boxForPieces is null when its bounds
         // are set.
         if (!isForLevelDescription) {
-            SetLayoutBounds(boxForPieces, rBox);
-            SetLayoutBounds(labelForPieces, rLocha);
+            AbsoluteLayout.SetLayoutBounds(boxForPieces, rBox);
+            AbsoluteLayout.SetLayoutBounds(labelForPieces, rLocha);
         }
     }
 
