@@ -15,6 +15,7 @@ public sealed class PhoneHost
     public const double ScreenWidth = 360, ScreenHeight = 640;
     readonly HostDispatcher dispatcher = new();
     HostSyncContext? syncContext;
+    MauiContext? context;
 
     public MauiApp MauiApp { get; private set; } = null!;
     public Application App { get; private set; } = null!;
@@ -30,7 +31,7 @@ public sealed class PhoneHost
         using var _ = Enter();
         DispatcherProvider.SetCurrent(dispatcher);
         MauiApp = MauiApp1.MauiProgram.CreateMauiApp();
-        var context = new MauiContext(new HostServices(MauiApp.Services, dispatcher, new AnimationManager(new HostTicker(dispatcher))));
+        context = new MauiContext(new HostServices(MauiApp.Services, dispatcher, new AnimationManager(new HostTicker(dispatcher))));
         App = (Application)MauiApp.Services.GetRequiredService<IApplication>();
         App.Handler = new HostHandler(context);
         Window = (Window)((IApplication)App).CreateWindow(new ActivationState(context));
@@ -47,28 +48,23 @@ public sealed class PhoneHost
     public void Resume() { using var _ = Enter(); ((IWindow)Window).Resumed(); ((IWindow)Window).Activated(); RunPending(); }
     public void Quit() { using var _ = Enter(); ((IWindow)Window).Destroying(); RunPending(); }
 
-    /// <summary>Measures and arranges the current page at screen size with MAUI's cross-platform layout code.</summary>
+    /// <summary>
+    /// Measures and arranges the current page at screen size with MAUI's cross-platform layout code;
+    /// each view gets the host's view handler, which measures and arranges as a platform view would.
+    /// </summary>
     public void Relayout()
     {
         using var _ = Enter();
+        AttachHandlers(Page);
         IView page = Page;
         page.Measure(ScreenWidth, ScreenHeight);
         page.Arrange(new Rect(0, 0, ScreenWidth, ScreenHeight));
-        ArrangeContent(page);
     }
 
-    // Without handlers, IView.Arrange only sets a view's own Frame; a platform view would then lay out its
-    // children through ICrossPlatformLayout. Do that here, top-down, with each view's arranged size.
-    static void ArrangeContent(IView view)
+    void AttachHandlers(Element element)
     {
-        if (view is ICrossPlatformLayout layout)
-        {
-            var size = view.Frame.Size;
-            layout.CrossPlatformMeasure(size.Width, size.Height);
-            layout.CrossPlatformArrange(new Rect(Point.Zero, size));
-        }
-        foreach (var child in ((IVisualTreeElement)view).GetVisualChildren().OfType<IView>())
-            if (child.Visibility != Visibility.Collapsed) ArrangeContent(child);
+        if (element is VisualElement v && v.Handler == null) v.Handler = new HostViewHandler(context!);
+        foreach (var child in ((IVisualTreeElement)element).GetVisualChildren().OfType<Element>()) AttachHandlers(child);
     }
 
     /// <summary>Runs queued work until no (non-animation-tick) work has arrived for idleMs and no async void handler is pending, or maxMs passed.</summary>
@@ -288,6 +284,39 @@ sealed class HostSyncContext(HostDispatcher dispatcher) : SynchronizationContext
     public override void OperationStarted() => Interlocked.Increment(ref pending);
     public override void OperationCompleted() => Interlocked.Decrement(ref pending);
     public override SynchronizationContext CreateCopy() => this;
+}
+
+/// <summary>
+/// A view's handler without a platform view: its desired size is its requested size, or for a layout
+/// what the layout's cross-platform code measures (text is not measured); arranging a layout arranges
+/// its children.
+/// </summary>
+sealed class HostViewHandler(IMauiContext context) : IViewHandler
+{
+    public bool HasContainer { get; set; }
+    public object? ContainerView => null;
+    public object? PlatformView => null;
+    public IView? VirtualView { get; private set; }
+    IElement? IElementHandler.VirtualView => VirtualView;
+    public IMauiContext? MauiContext => context;
+    public void SetMauiContext(IMauiContext mauiContext) { }
+    public void SetVirtualView(IElement view) => VirtualView = (IView)view;
+    public void UpdateValue(string property) { }
+    public void Invoke(string command, object? args = null) { }
+    public void DisconnectHandler() => VirtualView = null;
+
+    public Size GetDesiredSize(double widthConstraint, double heightConstraint)
+    {
+        var v = VirtualView!;
+        double w = v.Width >= 0 ? v.Width : widthConstraint, h = v.Height >= 0 ? v.Height : heightConstraint;
+        var size = v is ICrossPlatformLayout layout ? layout.CrossPlatformMeasure(w, h) : Size.Zero;
+        return new Size(v.Width >= 0 ? v.Width : size.Width, v.Height >= 0 ? v.Height : size.Height);
+    }
+
+    public void PlatformArrange(Rect frame)
+    {
+        if (VirtualView is ICrossPlatformLayout layout) layout.CrossPlatformArrange(new Rect(Point.Zero, frame.Size));
+    }
 }
 
 /// <summary>Minimal element handler: carries the MauiContext (services, animation manager) for the window and app.</summary>

@@ -14,6 +14,8 @@ internal static class Strings
         ["Level solved"] = "Level gelöst",
         ["Level not solved"] = "Level nicht gelöst",
         ["Bonus"] = "Bonus",
+        ["White to move"] = "Weiß am Zug",
+        ["Black to move"] = "Schwarz am Zug",
         ["KnightFork"] = "Springergabel",
         ["BishopFork"] = "Läufergabel",
         ["RookFork"] = "Turmgabel",

@@ -6,19 +6,25 @@ using PuzzlePecker;
 namespace MauiApp1;
 
 /// <summary>
-/// The app's page: a header, the board of 64 squares with the last-move arrow over it. It shows the
-/// level board and the puzzles; the game flow (MssSpiel) drives it through IMssGrafik, and every tap
-/// on the board goes to OnFeld.
+/// The app's page: a header, the board of 64 squares with the last-move arrow over it, under it a
+/// question and its choices, and a container for dialogs. It shows the level board and the puzzles;
+/// the game flow (MssSpiel) drives it through IMssGrafik, and every tap on the board goes to OnFeld.
 /// </summary>
 public class MainPage : ContentPage, IMssGrafik {
     private const string iniSection = "Spielstand";
     private const string blinkName = "BlinkSlowly";
+    private const double defaultTopBarHeight = 32;
     private static readonly Li<View> blinking = new();
     private readonly AbsoluteLayout layout = new();
     private readonly Label header = new() { VerticalTextAlignment = TextAlignment.Center, HorizontalTextAlignment = TextAlignment.Center };
     private readonly BrettFeld[] felder = new BrettFeld[64];
     private readonly GraphicsView graphicsView = new() { BackgroundColor = Colors.Transparent };
     private readonly LastMovePfeilDrawable pfeil;
+    private readonly Label questionLabel = new() { LineBreakMode = LineBreakMode.WordWrap };
+    private readonly Button[] choiceButtons = new Button[6];
+    private readonly AbsoluteLayout dialogContainer = new() { IsVisible = false };
+    private FontSpaceCalculator fontSpaceCalculator;
+    private double topBarHeight = defaultTopBarHeight;
     private readonly BoardStyle boardStyle = new();
     private readonly IniFile ini = new(Path.Combine(FileSystem.AppDataDirectory, "mss.ini"));
     private double feldSize = 40;
@@ -44,6 +50,14 @@ public class MainPage : ContentPage, IMssGrafik {
             layout.Add(bf);
         }
         layout.Add(graphicsView);
+        layout.Add(questionLabel);
+        for (int i = 0; i < choiceButtons.Length; i++) {
+            int choice = i;
+            choiceButtons[i] = new Button { TextColor = Colors.Black, BackgroundColor = boardStyle.DialogBackgroundColor, LineBreakMode = LineBreakMode.WordWrap };
+            choiceButtons[i].Clicked += (s, e) => OnChoice(choice);
+            layout.Add(choiceButtons[i]);
+        }
+        layout.Add(dialogContainer);
         pfeil = new LastMovePfeilDrawable(this, MssSpiel.Instance, graphicsView, OnFeld, () => lastMove);
         LevelProvider = new MssLevelProvider(this);
         PlaceViews();
@@ -58,8 +72,8 @@ public class MainPage : ContentPage, IMssGrafik {
     public double FeldSize => feldSize;
     public double GBrettWidth => feldSize * (8 + 2 * RandSizeByFeldSize);
     public double FullWidth => GBrettWidth;
-    private double HeaderHeight => feldSize;
-    public int YPositionOfQuestionStartDiu => (int)(HeaderHeight + GBrettWidth);
+    private double HeaderHeight => topBarHeight;
+    public int YPositionOfQuestionStartDiu => (int)(defaultTopBarHeight + GBrettWidth);
     public int YSpaceSafetyDiu => 8;
     public double ReallyAvailableScreenWidthDiu => Width > 0 ? Width : GBrettWidth;
     public double ReallyAvailableScreenHeightDiu => Height > 0 ? Height : 640;
@@ -137,6 +151,9 @@ public class MainPage : ContentPage, IMssGrafik {
         var spiel = MssSpiel.Instance;
         var points = $"{Reso("Points")}: {spiel.Punkte}";
         header.Text = spiel.State == MssState.AufgabeOffen ? $"{spiel.CurrentLevel?.Name}   {headerNote}   {points}" : points;
+        bool question = spiel.State == MssState.AufgabeOffen && puzzle?.Question != null;
+        questionLabel.IsVisible = question;
+        foreach (var b in choiceButtons) b.IsVisible = question && b.Text != null;
     }
 
     public void ZeigeLevelBrett() {
@@ -154,6 +171,7 @@ public class MainPage : ContentPage, IMssGrafik {
     /// </summary>
     public void SpieleLevel(IMssLevel level) {
         StopBlinking();
+        topBarHeight = defaultTopBarHeight;
         whichExercise = level.PuzzleSet.Puzzles.FindIndex(p => p.Tries == 0 && !p.IsInvalid);
         if (whichExercise < 0) {
             EndLevel(level);
@@ -169,8 +187,55 @@ public class MainPage : ContentPage, IMssGrafik {
         headerNote = "";
         if (puzzle.PuzzleType == PuzzleType.LichessPuzzle) PlayPuzzleMove();
         SetPlayerAtBottom(game.WhoseTurn);
+        ShowQuestion();
         ShowPosition();
         MssSpiel.Instance.ExerciseIsStarting();
+    }
+
+    /// <summary>
+    /// Lays out the puzzle's question and its choices, two on a row, with the fonts and heights
+    /// that the FontSpaceCalculator gives.
+    /// </summary>
+    private void ShowQuestion() {
+        var q = puzzle.Question;
+        if (q != null) {
+            questionLabel.Text = Reso(game.WhoseTurn == Player.White ? "White to move" : "Black to move") + " - " + q.Text;
+            fontSpaceCalculator ??= new FontSpaceCalculator(this);
+            var fsd = fontSpaceCalculator.FontsForQuestion(questionLabel.Text, q);
+            topBarHeight = fsd.TopBarHeightRequest;
+            questionLabel.FontSize = fsd.QuestionFont.FontSize;
+            questionLabel.FontFamily = fsd.QuestionFont.Name;
+            int rows = fsd.YSpaceChoicesPerLine.Sum();
+            double y = topBarHeight + GBrettWidth + fsd.TopMargin, qHeight = Math.Max(feldSize, fsd.YSpaceNeeded - rows - YSpaceSafetyDiu - fsd.TopMargin);
+            AbsoluteLayout.SetLayoutBounds(questionLabel, new Rect(0, y, ReallyAvailableScreenWidthDiu, qHeight));
+            y += qHeight;
+            for (int i = 0; i < choiceButtons.Length; i++) {
+                var b = choiceButtons[i];
+                b.Text = q.Choices?.ElementAtOrDefault(i);
+                b.FontSize = fsd.ChoicesFont.FontSize;
+                b.FontFamily = fsd.ChoicesFont.Name;
+                b.BackgroundColor = boardStyle.DialogBackgroundColor;
+                double h = fsd.YSpaceChoicesPerLine.ElementAtOrDefault(i / 2);
+                AbsoluteLayout.SetLayoutBounds(b, new Rect(i % 2 * ReallyAvailableScreenWidthDiu / 2, y, ReallyAvailableScreenWidthDiu / 2, h));
+                if (i % 2 == 1) y += h;
+            }
+        }
+        PlaceViews();
+    }
+
+    /// <summary>
+    /// The right choice solves the exercise; another fails it and the right one is marked.
+    /// </summary>
+    private void OnChoice(int i) {
+        if (MssSpiel.Instance.State != MssState.AufgabeOffen || game == null) return;
+        if (exerciseDone) {
+            NextExercise();
+            return;
+        }
+        bool isSuccess = choiceButtons[i].Text == puzzle.Question.CorrectQuestion;
+        choiceButtons[i].BackgroundColor = isSuccess ? Colors.LightGreen : Colors.LightSalmon;
+        if (!isSuccess) choiceButtons[puzzle.Question.Choices.IndexOf(puzzle.Question.CorrectQuestion)].BackgroundColor = Colors.Yellow;
+        EndExercise(isSuccess);
     }
 
     private void PlayPuzzleMove() {
@@ -202,7 +267,7 @@ public class MainPage : ContentPage, IMssGrafik {
             spiel.SelectLevel(f);
         } else if (spiel.State == MssState.AufgabeOffen && game != null) {
             if (exerciseDone) NextExercise();
-            else OnPuzzleFeld(f);
+            else if (puzzle.Question?.Choices == null) OnPuzzleFeld(f);
         }
     }
 
@@ -246,13 +311,28 @@ public class MainPage : ContentPage, IMssGrafik {
     }
 
     /// <summary>
-    /// Ends the level, solved when each of its puzzles was solved, and shows the level board.
+    /// Ends the level, solved when each of its puzzles was solved, and shows its result in a dialog
+    /// whose Ok brings back the level board.
     /// </summary>
     private void EndLevel(IMssLevel level) {
         game = null;
-        MssSpiel.Instance.EndLevel(level.PuzzleSet.Puzzles.All(p => p.IsInvalid || p.Correct > 0));
-        MssSpiel.Instance.State = MssState.LevelbrettWarteAufAuswahl;
-        MssSpiel.Instance.Run();
+        puzzle = null;
+        topBarHeight = defaultTopBarHeight;
+        PlaceViews();
+        bool isSuccess = level.PuzzleSet.Puzzles.All(p => p.IsInvalid || p.Correct > 0);
+        int bonus = MssSpiel.Instance.EndLevel(isSuccess);
+        var dlg = new InfoDlg(layout, dialogContainer, this, "LevelEnde", boardStyle,
+            id => ini.ReadValue("InfoDlg", id, true), (id, b) => ini.WriteValue("InfoDlg", id, b), false, true);
+        var rows = new VerticalStackLayout();
+        foreach (var text in new[] { level.Name, Reso(isSuccess ? "Level solved" : "Level not solved"), $"{Reso("Bonus")}: {bonus}" }) {
+            rows.Add(new Label { Text = text, HeightRequest = feldSize });
+        }
+        dlg.SetView(rows, 3);
+        dlg.FuncAtClose = () => {
+            MssSpiel.Instance.State = MssState.LevelbrettWarteAufAuswahl;
+            MssSpiel.Instance.Run();
+        };
+        dlg.Show();
     }
 
     public void evtStopped(object sender, EventArgs e) => MssSpiel.Instance.Brett?.WriteCurrentLevel();

@@ -41,8 +41,18 @@ public class PageTests : AppDataTest
         {
             var f = Feld.Create(s);
             if (Page.PlayerAtBottom == Player.Black) f = f.GetInversion();
-            Host.Tap(40 + 40 * (int)f.Linie, 80 + 40 * (7 - (int)f.Reihe));
+            Host.Tap(40 + 40 * (int)f.Linie, 72 + 40 * (7 - (int)f.Reihe));
         }
+    }
+
+    /// <summary>
+    /// Taps the middle of the button with that text, as the screen shows it.
+    /// </summary>
+    internal void TapButton(string text)
+    {
+        var line = Host.ScreenLines().Single(l => l.StartsWith($"Button \"{text}\" "));
+        var r = line[(text.Length + 10)..].Split(' ')[0].Split(',').Select(double.Parse).ToArray();
+        Host.Tap(r[0] + r[2] / 2, r[1] + r[3] / 2);
     }
 
     internal int LevelState(string square) => MssSpiel.Instance.LevelInfo(Feld.Create(square)).LevelState;
@@ -57,7 +67,7 @@ public class PageTests : AppDataTest
     public void FirstStartShowsTheBoardAndALevelOpensItsPuzzle()
     {
         Start();
-        Assert.Equal("Label \"Punkte: 0\" 0,0,360,40 -", Header);
+        Assert.Equal("Label \"Punkte: 0\" 0,0,360,32 -", Header);
         var open = Felder.Where(bf => bf.Children.OfType<Label>().First().Text == "Spr").ToList();
         Assert.Equal(new[] { "A1", "B1", "C1" }, open.Select(bf => bf.Feld.ToString()));
         Assert.All(open, bf => Assert.True(bf.Children.OfType<Label>().First().AnimationIsRunning("BlinkSlowly")));
@@ -96,7 +106,13 @@ public class PageTests : AppDataTest
         Tap("H1", "D4", "B5", "B5", "A7", "H1", "D5", "B6", "B6", "D7");
         Assert.Equal(MssState.AufgabeOffen, MssSpiel.Instance.State);
         Tap("H1");
+        Assert.Equal(MssState.AufgabeUndLevelFertig, MssSpiel.Instance.State);
+        var dialog = Host.ScreenLines().Skip(1).Where(l => !l.Contains(",0,0 ")).ToList();
+        Assert.Equal(new[] { "Springergabel", "Level gelöst", "Bonus: 50", "Ok" }, dialog.Select(l => l.Split('"')[1]));
+        Assert.EndsWith("#FFECE7FD", dialog[0]);
+        TapButton("Ok");
         Assert.Equal(MssState.LevelbrettWarteAufAuswahl, MssSpiel.Instance.State);
+        Assert.DoesNotContain(Host.ScreenLines(), l => l.Contains("Bonus"));
         Assert.Equal(new[] { 8, 2, 2, 2, 1 }, new[] { "A1", "A2", "B1", "C1", "D1" }.Select(LevelState));
         Assert.Matches("Punkte: 1\\d\\d\"", Header);
         Assert.Equal("Spr", Bf("A1").Children.OfType<Label>().First().Text);
@@ -111,9 +127,43 @@ public class PageTests : AppDataTest
         Host.Stop();
         Host.Quit();
         Start();
-        Assert.Equal("Label \"Springergabel      Punkte: 15\" 0,0,360,40 -", Header);
+        Assert.Equal("Label \"Springergabel      Punkte: 15\" 0,0,360,32 -", Header);
         Assert.Equal(MssState.AufgabeOffen, MssSpiel.Instance.State);
         Assert.Equal("W", Glyph("A7"));   // A1's second puzzle, after its opponent's move a3a7
         Assert.Equal(new[] { 2, 2, 2, 1 }, new[] { "A1", "B1", "C1", "D1" }.Select(LevelState));
+    }
+
+    [Fact]
+    public void QuestionLevelShowsChoicesAndTheResultDialog()
+    {
+        Start();
+        MssSpiel.Instance.ÖffneAlleLevel();
+        Tap("H1");
+        var screen = Host.ScreenLines();
+        Assert.Contains("Label \"Weiß am Zug - Mit welchem Springerzug gewinnt Weiß die Dame?\" 0,397,360,", string.Join("\n", screen));
+        Assert.Equal(new[] { "Sb3", "Sb7", "Sc6" }, screen.Where(l => l.StartsWith("Button")).Select(l => l.Split('"')[1]));
+        TapButton("Sb7");
+        Assert.Contains("+55   Punkte: 55", Header);
+        Assert.Contains(Host.ScreenLines(), l => l.StartsWith("Button \"Sb7\"") && l.EndsWith("#FF90EE90"));
+        Tap("A1");
+        TapButton("Sc3");
+        var marks = Host.ScreenLines().Where(l => l.StartsWith("Button")).Select(l => l.Split('"')[1] + l[^9..]).ToList();
+        Assert.Equal(new[] { "Sc3#FFFFA07A", "Se3#FFECE7FD", "Sf4#FFECE7FD", "Sf6#FFFFFF00" }, marks);
+        Tap("A1");
+        Assert.Equal("W", Glyph("H6"));       // the third question's position
+        TapButton("Sf7");
+        TapButton("Sf7");                     // the next tap ends the level
+        var dialog = Host.ScreenLines().Skip(1).Where(l => !l.Contains(",0,0 ")).Select(l => l.Split('"')[1]);
+        Assert.Equal(new[] { "Gabel", "Level nicht gelöst", "Bonus: 0", "Ok" }, dialog);
+        Assert.Equal(16, LevelState("H1"));
+
+        // the question's fonts: a long question takes a narrower font than a short one
+        var q = new PuzzlePecker.Question(new PuzzlePecker.WelrelorPuzzleBase(
+            "TR=0;C=0;TT=0;P=j-x,FRAGE:Frage?%\\\\y%\\\\i Eins%\\\\i Zwei%\\\\z%^ANTWORT:a.%^Fen:" + ChessGame.StartFen + "%^Level:1%", 0));
+        var fsc = new FontSpaceCalculator(Page);
+        var shortFont = fsc.FontsForQuestion("Weiß am Zug - " + q.Text, q).QuestionFont;
+        var longFont = fsc.FontsForQuestion(string.Concat(Enumerable.Repeat("Welcher Zug gewinnt hier Material? ", 12)), q).QuestionFont;
+        Assert.Equal("OpenSans-Regular.ttf", shortFont.Name);
+        Assert.True(longFont.TotalWidthFaktor < shortFont.TotalWidthFaktor);
     }
 }
