@@ -8,8 +8,8 @@ namespace ChessBasis;
 public class ChessGame
 {
    public const string StartFen = "rnbqkbnr/pppppppp/8/8/8/8/PPPPPPPP/RNBQKBNR w KQkq - 0 1";
-   public static readonly GameState[] WhiteWinStates = { GameState.BlackCheckmated };
-   public static readonly GameState[] BlackWinStates = { GameState.WhiteCheckmated };
+   public static readonly GameState[] WhiteWinStates = { GameState.BlackCheckmated, GameState.BlackFlagged };
+   public static readonly GameState[] BlackWinStates = { GameState.WhiteCheckmated, GameState.WhiteFlagged };
    public static readonly GameState[] RemisStates = { GameState.Stalemate };
 
    private Piece[,] board = new Piece[8, 8];
@@ -146,6 +146,11 @@ public class ChessGame
       UpdateGameState();
       return true;
    }
+
+   /// <summary>
+   /// Ends the game: the player's time ran out.
+   /// </summary>
+   public void SetFlagFall(Player player) => GameState = player == Player.White ? GameState.WhiteFlagged : GameState.BlackFlagged;
 
    private static IEnumerable<Feld> AllFelder => Enumerable.Range(0, 64).Select(i => new Feld((Linie)(i % 8), (Reihe)(i / 8)));
 

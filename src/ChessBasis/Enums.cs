@@ -12,7 +12,7 @@ public enum Reihe { First, Second, Third, Fourth, Fifth, Sixth, Seventh, Eighth 
 /// <summary>
 /// Stored in the game database: new values go at the end.
 /// </summary>
-public enum GameState { Normal, WhiteInCheck, BlackInCheck, WhiteCheckmated, BlackCheckmated, Stalemate }
+public enum GameState { Normal, WhiteInCheck, BlackInCheck, WhiteCheckmated, BlackCheckmated, Stalemate, WhiteFlagged, BlackFlagged }
 
 /// <summary>
 /// Stored in the game database; None is the game with visible pieces.

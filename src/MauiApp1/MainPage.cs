@@ -7,10 +7,11 @@ namespace MauiApp1;
 
 /// <summary>
 /// The app's page: a header, the board of 64 squares with the last-move arrow over it, under it a
-/// question and its choices, and a container for dialogs. It shows the level board and the puzzles;
+/// question and its choices, and a container for dialogs. It shows the level board and the puzzles,
+/// and in a style with HasPlayBot the games against engine personalities;
 /// the game flow (MssSpiel) drives it through IMssGrafik, and every tap on the board goes to OnFeld.
 /// </summary>
-public class MainPage : ContentPage, IMssGrafik {
+public class MainPage : ContentPage, IMssGrafik, IEngineGameGrafik {
     private const string iniSection = "Spielstand";
     private const string blinkName = "BlinkSlowly";
     private const double defaultTopBarHeight = 32;
@@ -25,6 +26,10 @@ public class MainPage : ContentPage, IMssGrafik {
     private readonly AbsoluteLayout dialogContainer = new() { IsVisible = false };
     private FontSpaceCalculator fontSpaceCalculator;
     private double topBarHeight = defaultTopBarHeight;
+    private readonly Button playButton;
+    private readonly IDispatcherTimer clockTimer;
+    private MssEngineGame engineGame;
+    private bool engineThinking;
     private readonly BoardStyle boardStyle = new();
     private readonly IniFile ini = new(Path.Combine(FileSystem.AppDataDirectory, "mss.ini"));
     private double feldSize = 40;
@@ -57,7 +62,15 @@ public class MainPage : ContentPage, IMssGrafik {
             choiceButtons[i].Clicked += (s, e) => OnChoice(choice);
             layout.Add(choiceButtons[i]);
         }
+        if (AppStyle.Current.HasPlayBot) {
+            playButton = new Button { Text = Reso("Play a game"), TextColor = Colors.White, BackgroundColor = boardStyle.DialogEdgeColor };
+            playButton.Clicked += (s, e) => StartEngineGame();
+            layout.Add(playButton);
+        }
         layout.Add(dialogContainer);
+        clockTimer = Dispatcher.CreateTimer();
+        clockTimer.Interval = TimeSpan.FromSeconds(1);
+        clockTimer.Tick += (s, e) => OnClockTick();
         pfeil = new LastMovePfeilDrawable(this, MssSpiel.Instance, graphicsView, OnFeld, () => lastMove);
         LevelProvider = new MssLevelProvider(this);
         PlaceViews();
@@ -67,7 +80,7 @@ public class MainPage : ContentPage, IMssGrafik {
     public static MainPage Instance { get; private set; }
     public MssLevelProvider LevelProvider { get; }
     public Player PlayerAtBottom { get; private set; }
-    public BlindTyp CurrBlindTyp => BlindTyp.None;
+    public BlindTyp CurrBlindTyp => engineGame?.BlindTyp ?? BlindTyp.None;
     public double RandSizeByFeldSize => 0.5;
     public double FeldSize => feldSize;
     public double GBrettWidth => feldSize * (8 + 2 * RandSizeByFeldSize);
@@ -121,6 +134,7 @@ public class MainPage : ContentPage, IMssGrafik {
             AbsoluteLayout.SetLayoutBounds(felder[i], new Rect((RandSizeByFeldSize + i % 8) * feldSize, HeaderHeight + (RandSizeByFeldSize + 7 - i / 8) * feldSize, feldSize, feldSize));
         }
         AbsoluteLayout.SetLayoutBounds(graphicsView, new Rect(0, HeaderHeight, GBrettWidth, GBrettWidth));
+        if (playButton != null) AbsoluteLayout.SetLayoutBounds(playButton, new Rect(feldSize, HeaderHeight + GBrettWidth + feldSize / 2, GBrettWidth - 2 * feldSize, feldSize));
         pfeil.BoardEdgeStyleChanged();
     }
 
@@ -150,7 +164,9 @@ public class MainPage : ContentPage, IMssGrafik {
     private void UpdateScreen() {
         var spiel = MssSpiel.Instance;
         var points = $"{Reso("Points")}: {spiel.Punkte}";
-        header.Text = spiel.State == MssState.AufgabeOffen ? $"{spiel.CurrentLevel?.Name}   {headerNote}   {points}" : points;
+        header.Text = spiel.State == MssState.AufgabeOffen ? $"{spiel.CurrentLevel?.Name}   {headerNote}   {points}"
+            : spiel.State == MssState.EngineGameOn && engineGame != null ? $"{engineGame.HeaderText}   {engineGame.ChessWatch}" : points;
+        if (playButton != null) playButton.IsVisible = spiel.State == MssState.LevelbrettWarteAufAuswahl;
         bool question = spiel.State == MssState.AufgabeOffen && puzzle?.Question != null;
         questionLabel.IsVisible = question;
         foreach (var b in choiceButtons) b.IsVisible = question && b.Text != null;
@@ -252,6 +268,8 @@ public class MainPage : ContentPage, IMssGrafik {
             Bf(lastMove.Source).SetSquareLastMoveFrom();
             Bf(lastMove.Destination).SetSquareLastMoveTo();
         }
+        if (game.GameState is GameState.WhiteInCheck or GameState.BlackInCheck or GameState.WhiteCheckmated or GameState.BlackCheckmated)
+            felder.First(bf => game[bf.Feld] is King k && k.Owner == game.WhoseTurn).SetSquareInCheck();
         graphicsView.Invalidate();
         UpdateScreen();
     }
@@ -268,17 +286,13 @@ public class MainPage : ContentPage, IMssGrafik {
         } else if (spiel.State == MssState.AufgabeOffen && game != null) {
             if (exerciseDone) NextExercise();
             else if (puzzle.Question?.Choices == null) OnPuzzleFeld(f);
+        } else if (spiel.State == MssState.EngineGameOn && engineGame != null) {
+            OnEngineGameFeld(f);
         }
     }
 
     private void OnPuzzleFeld(Feld f) {
-        if (game[f]?.Owner == game.WhoseTurn) {
-            if (selected is Feld old) Bf(old).SetPieceUnselected();
-            selected = f;
-            Bf(f).SetPieceSelected(SelType.Good);
-            return;
-        }
-        if (selected is not Feld from) return;
+        if (!SelectOrGetFrom(f, out var from)) return;
         selected = null;
         var expected = puzzle.Moves[nextMove];
         if (from == expected.Source && f == expected.Destination) {
@@ -293,6 +307,89 @@ public class MainPage : ContentPage, IMssGrafik {
             Bf(expected.Destination).SetSquareHelp();
             EndExercise(false);
         }
+    }
+
+    /// <summary>
+    /// A tap on a piece of the side to move selects it; a tap elsewhere gives the selected square
+    /// (true) as the source of a move.
+    /// </summary>
+    private bool SelectOrGetFrom(Feld f, out Feld from) {
+        from = selected ?? default;
+        if (game[f]?.Owner == game.WhoseTurn) {
+            if (selected is Feld old) Bf(old).SetPieceUnselected();
+            selected = f;
+            Bf(f).SetPieceSelected(SelType.Good);
+            return false;
+        }
+        bool hasFrom = selected != null;
+        selected = null;
+        return hasFrom;
+    }
+
+    /// <summary>
+    /// Starts a game of the human, as White, against the personality nearest the human's rating.
+    /// </summary>
+    private void StartEngineGame() {
+        Personality.CreatePlayers("DE");
+        var human = new HumanPersonality(new RatingSet(ini.ReadValue("Spieler", "Ratings", ""), BlindTyp.None));
+        var zk = Zeitkontrolle.Zeitkontrollen.First(z => z.ToButtonStr == "5 + 3");
+        var pers = Personality.Players.MinBy(p => Math.Abs(p.OuterElo - human.Ratings[zk.Typ].Rating));
+        StopBlinking();
+        engineGame = new MssEngineGame(FileSystem.AppDataDirectory, this, pers, human, zk, BlindTyp.None);
+        engineGame.ChessWatch.StartClockFor(engineGame.Board.WhoseTurn);
+        game = engineGame.Board;
+        puzzle = null;
+        lastMove = null;
+        selected = null;
+        SetPlayerAtBottom(engineGame.HumanColor);
+        MssSpiel.Instance.State = MssState.EngineGameOn;
+        ShowPosition();
+        clockTimer.Start();
+    }
+
+    /// <summary>
+    /// The human's move, if legal, then the engine's answer.
+    /// </summary>
+    private async void OnEngineGameFeld(Feld f) {
+        if (engineThinking || game.WhoseTurn != engineGame.HumanColor || !SelectOrGetFrom(f, out var from)) return;
+        var move = new Move(from, f, game.WhoseTurn);
+        if (game.MakeMove(move, true)) {
+            lastMove = move;
+            if (!game.IsEndOfGame) {
+                ShowPosition();
+                engineThinking = true;
+                var answer = await engineGame.BestMove();
+                engineThinking = false;
+                if (engineGame == null) return;
+                lastMove = answer;
+            }
+        }
+        ShowPosition();
+        if (game.IsEndOfGame) await EndEngineGame();
+    }
+
+    private async void OnClockTick() {
+        if (engineGame == null) return;
+        if (engineGame.ChessWatch.IsAnyPlayerFlagged) {
+            game.SetFlagFall(engineGame.ChessWatch.IsFlagged(Player.White) ? Player.White : Player.Black);
+            await EndEngineGame();
+        } else {
+            UpdateScreen();
+        }
+    }
+
+    /// <summary>
+    /// Stores the ended game and shows its result.
+    /// </summary>
+    private async Task EndEngineGame() {
+        clockTimer.Stop();
+        var eg = engineGame;
+        engineGame = null;
+        var data = new DbGameData(game, eg.ChessWatch.Zeitkontrolle, eg.WhitePers, eg.BlackPers, eg.BlindTyp);
+        await MyDb.Instance.SaveGameAsync(new DbGame { Data = data, Moves = string.Join(" ", game.Moves) });
+        game = null;
+        var result = data.ResultForHuman switch { DbGameData.RfhVictory => "Won", DbGameData.RfhLoss => "Lost", _ => "Draw" };
+        ShowDialog("Partie", eg.HeaderText, Reso(result), data.ResultForPgn);
     }
 
     private void EndExercise(bool isSuccess) {
@@ -321,29 +418,40 @@ public class MainPage : ContentPage, IMssGrafik {
         PlaceViews();
         bool isSuccess = level.PuzzleSet.Puzzles.All(p => p.IsInvalid || p.Correct > 0);
         int bonus = MssSpiel.Instance.EndLevel(isSuccess);
-        var dlg = new InfoDlg(layout, dialogContainer, this, "LevelEnde", boardStyle,
-            id => ini.ReadValue("InfoDlg", id, true), (id, b) => ini.WriteValue("InfoDlg", id, b), false, true);
+        ShowDialog("LevelEnde", level.Name, Reso(isSuccess ? "Level solved" : "Level not solved"), $"{Reso("Bonus")}: {bonus}");
+    }
+
+    /// <summary>
+    /// A dialog of three lines; its Ok brings back the level board.
+    /// </summary>
+    private void ShowDialog(string id, params string[] lines) {
+        var dlg = new InfoDlg(layout, dialogContainer, this, id, boardStyle,
+            key => ini.ReadValue("InfoDlg", key, true), (key, b) => ini.WriteValue("InfoDlg", key, b), false, true);
         var rows = new VerticalStackLayout();
-        foreach (var text in new[] { level.Name, Reso(isSuccess ? "Level solved" : "Level not solved"), $"{Reso("Bonus")}: {bonus}" }) {
-            rows.Add(new Label { Text = text, HeightRequest = feldSize });
-        }
-        dlg.SetView(rows, 3);
+        foreach (var text in lines) rows.Add(new Label { Text = text, HeightRequest = feldSize });
+        dlg.SetView(rows, lines.Length);
         dlg.FuncAtClose = () => {
             MssSpiel.Instance.State = MssState.LevelbrettWarteAufAuswahl;
-            MssSpiel.Instance.Run();
+            ZeigeLevelBrett();
         };
         dlg.Show();
     }
 
-    public void evtStopped(object sender, EventArgs e) => MssSpiel.Instance.Brett?.WriteCurrentLevel();
+    public void evtStopped(object sender, EventArgs e) {
+        MssSpiel.Instance.Brett?.WriteCurrentLevel();
+        if (engineGame?.ChessWatch.IsPaused == false) engineGame.ChessWatch.TogglePause();
+    }
 
     public void evtResumed(object sender, EventArgs e) {
+        if (engineGame?.ChessWatch.IsPaused == true) engineGame.ChessWatch.TogglePause();
         if (game == null) ZeigeLevelBrett();
         else ShowPosition();
     }
 
     public void evtDestroying(object sender, EventArgs e) {
         StopBlinking();
+        clockTimer.Stop();
+        engineGame?.EvtDestroying();
         graphicsView.AbortAnimation("FadeTo");
     }
 }

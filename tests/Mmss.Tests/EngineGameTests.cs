@@ -115,6 +115,11 @@ public class EngineGameTests : AppDataTest
         Assert.Equal(('=', "1/2-1/2"), (Data(Stalemate, h, e).ResultForHuman, Data(Stalemate, e, h).ResultForPgn));
         Assert.Equal(('*', "*"), (Data(ChessGame.StartFen, h, e).ResultForHuman, Data(ChessGame.StartFen, h, e).ResultForPgn));
         Assert.Equal(1500, Data(ChessGame.StartFen, h, e).WhiteElo);
+        var flagged = ChessGame.ChessGameFromFen(ChessGame.StartFen);
+        flagged.SetFlagFall(Player.Black);
+        Assert.True(flagged.IsEndOfGame);
+        var d = new DbGameData(flagged, Zk("5 + 3"), h, e, BlindTyp.None);
+        Assert.Equal(('+', "1-0"), (d.ResultForHuman, d.ResultForPgn));
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System.Reflection;
 using ChessBasis;
 using ChessKnocker;
 using Example;
@@ -8,7 +9,7 @@ namespace Mmss.Tests;
 /// <summary>
 /// The app as the phone runs it: MauiProgram, App, window and shell, touched through the host.
 /// </summary>
-public class PageTests : AppDataTest
+public abstract class PageTest : AppDataTest
 {
     internal PhoneHost Host;
 
@@ -62,7 +63,10 @@ public class PageTests : AppDataTest
         Host?.Quit();
         base.Dispose();
     }
+}
 
+public class PageTests : PageTest
+{
     [Fact]
     public void FirstStartShowsTheBoardAndALevelOpensItsPuzzle()
     {
@@ -165,5 +169,79 @@ public class PageTests : AppDataTest
         var longFont = fsc.FontsForQuestion(string.Concat(Enumerable.Repeat("Welcher Zug gewinnt hier Material? ", 12)), q).QuestionFont;
         Assert.Equal("OpenSans-Regular.ttf", shortFont.Name);
         Assert.True(longFont.TotalWidthFaktor < shortFont.TotalWidthFaktor);
+    }
+}
+
+/// <summary>
+/// The first style, whose level board also starts games against engine personalities.
+/// </summary>
+public class EngineGamePageTests : PageTest
+{
+    static readonly FieldInfo current = typeof(AppStyle).GetField(nameof(AppStyle.Current), BindingFlags.NonPublic | BindingFlags.Static);
+    readonly object shipped = current.GetValue(null);
+
+    public EngineGamePageTests()
+    {
+        current.SetValue(null, ((AppStyle[])typeof(AppStyle).GetField("Styles", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))[0]);
+        // the first style's board data is not shipped: its names come from the shipped board's
+        Directory.CreateDirectory(Path.Combine(AppData, "B1"));
+        File.Copy(Path.Combine(AppContext.BaseDirectory, "Resources", "Raw", "S1", "names.txt"), Path.Combine(AppData, "B1", "names.txt"));
+        MyDb.Instance = (MyDb)Activator.CreateInstance(typeof(MyDb), true);
+    }
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        current.SetValue(null, shipped);
+    }
+
+    MssEngineGame Game => (MssEngineGame)typeof(MainPage).GetField("engineGame", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Page);
+
+    [Fact]
+    public void AGameTakesLegalMovesAndTheEngineAnswers()
+    {
+        Start();
+        TapButton("Partie spielen");
+        Assert.Equal(MssState.EngineGameOn, MssSpiel.Instance.State);
+        var game = Game;
+        Assert.Matches($"Label \"{game.Pers.Name}   \\(\\d+\\)   0[45]:\\d\\d - 05:03\"", Header);
+        Assert.InRange(game.Pers.OuterElo, 1400, 1600);
+
+        Tap("E2", "E5");                      // not a legal move: refused
+        Assert.Empty(game.Board.Moves);
+        Tap("E2", "E4");
+        Assert.Equal(2, game.Board.Moves.Count);
+        var answer = game.Board.Moves[1];
+        Assert.Equal(Player.Black, answer.Player);
+        Assert.NotEqual(Bf("A3").BackgroundColor, Bf(answer.Destination.ToString()).BackgroundColor);
+        Assert.Equal(Player.White, game.ChessWatch.WhoseTurn);
+        Assert.Matches("05:0[23] - 0[45]:\\d\\d", Header);
+
+        Host.Stop();
+        Assert.True(game.ChessWatch.IsPaused);
+        Host.Resume();
+        Assert.False(game.ChessWatch.IsPaused);
+    }
+
+    [Fact]
+    public async Task AGameEndingInMateIsStoredAndItsResultShown()
+    {
+        Start();
+        TapButton("Partie spielen");
+        var board = Game.Board;
+        board.MakeMove(ChessUtilities.MoveFromUci("f2f3", Player.White), true);
+        board.MakeMove(ChessUtilities.MoveFromUci("e7e5", Player.Black), true);
+        Tap("G2", "G4");                      // the engine mates with d8h4
+        Assert.Equal(GameState.WhiteCheckmated, board.GameState);
+        var dialog = Host.ScreenLines().Where(l => l.Contains("#FFECE7FD") || l.StartsWith("Button \"Ok\"")).Select(l => l.Split('"')[1]).ToList();
+        Assert.Equal(new[] { "Verloren", "0-1", "Ok" }, dialog.Skip(1));
+
+        var stored = Assert.Single(await MyDb.Instance.GetGameDatasAsync("human"));
+        Assert.Equal((GameState.WhiteCheckmated, DbGameData.RfhLoss, Zeitkontrolle.ZkTyp.Blitz), (stored.State, stored.ResultForHuman, stored.ZkTyp));
+        Assert.Equal("f2f3 e7e5 g2g4 d8h4", Assert.Single(await MyDb.Instance.GetGameMovesAsync(new[] { stored.Id })).Moves);
+
+        TapButton("Ok");
+        Assert.Equal(MssState.LevelbrettWarteAufAuswahl, MssSpiel.Instance.State);
+        Assert.Contains(Host.ScreenLines(), l => l.StartsWith("Button \"Partie spielen\""));
     }
 }
