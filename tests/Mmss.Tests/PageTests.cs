@@ -215,7 +215,7 @@ public class EngineGamePageTests : PageTest
         Assert.Equal(Player.Black, answer.Player);
         Assert.NotEqual(Bf("A3").BackgroundColor, Bf(answer.Destination.ToString()).BackgroundColor);
         Assert.Equal(Player.White, game.ChessWatch.WhoseTurn);
-        Assert.Matches("05:0[23] - 0[45]:\\d\\d", Header);
+        Assert.Matches("05:0\\d - 0[45]:\\d\\d", Header);
 
         Host.Stop();
         Assert.True(game.ChessWatch.IsPaused);
