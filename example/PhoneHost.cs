@@ -82,15 +82,6 @@ public sealed class PhoneHost
         }
     }
 
-    /// <summary>Runs all queued work (ticks included) for the given time, e.g. to let a long animation finish.</summary>
-    public void RunFor(TimeSpan time)
-    {
-        using var _ = Enter();
-        var clock = Stopwatch.StartNew();
-        while (clock.Elapsed < time)
-            if (dispatcher.TryTake(5, out var item)) item.Run();
-    }
-
     public void Tap(double x, double y)
     {
         using (Enter())

@@ -13,13 +13,11 @@ internal abstract class MssLevel : IMssLevel
     public const int STATE_OPEN_RED = 2;
     private const string levelInfoPrefix = "LVLI.";
     private const string puzzlesHeader = "[Puzzles]";
-    private readonly MssLevelProvider provider;
     private int levelState;
 
     protected MssLevel(Diss args, MssLevelProvider provider, LevelCoords lc)
     {
         LevelInfo = args ?? new Diss();
-        this.provider = provider;
         Coords = lc;
     }
 

@@ -71,6 +71,8 @@ public class MainPage : ContentPage, IMssGrafik, IEngineGameGrafik {
         clockTimer = Dispatcher.CreateTimer();
         clockTimer.Interval = TimeSpan.FromSeconds(1);
         clockTimer.Tick += (s, e) => OnClockTick();
+        var animationName = ini.ReadValue("Einstellungen", "AnimationStyle", "mittel");
+        AnimationStyle = AnimationStyle.Styles.FirstOrDefault(s => s.Name == animationName) ?? AnimationStyle.Styles.First(s => s.Name == "mittel");
         pfeil = new LastMovePfeilDrawable(this, MssSpiel.Instance, graphicsView, OnFeld, () => lastMove);
         LevelProvider = new MssLevelProvider(this);
         PlaceViews();
@@ -91,12 +93,10 @@ public class MainPage : ContentPage, IMssGrafik, IEngineGameGrafik {
     public double ReallyAvailableScreenWidthDiu => Width > 0 ? Width : GBrettWidth;
     public double ReallyAvailableScreenHeightDiu => Height > 0 ? Height : 640;
 
-    public AnimationStyle AnimationStyle {
-        get {
-            var name = ini.ReadValue("Einstellungen", "AnimationStyle", "mittel");
-            return AnimationStyle.Styles.FirstOrDefault(s => s.Name == name) ?? AnimationStyle.Styles.First(s => s.Name == "mittel");
-        }
-    }
+    /// <summary>
+    /// Read once from the IniFile, at the start: the arrow reads it at every drawing.
+    /// </summary>
+    public AnimationStyle AnimationStyle { get; }
 
     public static string Reso(string key) => Strings.Get("DE", key);
 
@@ -293,7 +293,6 @@ public class MainPage : ContentPage, IMssGrafik, IEngineGameGrafik {
 
     private void OnPuzzleFeld(Feld f) {
         if (!SelectOrGetFrom(f, out var from)) return;
-        selected = null;
         var expected = puzzle.Moves[nextMove];
         if (from == expected.Source && f == expected.Destination) {
             PlayPuzzleMove();
@@ -401,11 +400,7 @@ public class MainPage : ContentPage, IMssGrafik, IEngineGameGrafik {
         UpdateScreen();
     }
 
-    private void NextExercise() {
-        var level = MssSpiel.Instance.CurrentLevel;
-        if (level.PuzzleSet.Puzzles.Any(p => p.Tries == 0 && !p.IsInvalid)) SpieleLevel(level);
-        else EndLevel(level);
-    }
+    private void NextExercise() => SpieleLevel(MssSpiel.Instance.CurrentLevel);
 
     /// <summary>
     /// Ends the level, solved when each of its puzzles was solved, and shows its result in a dialog
@@ -422,7 +417,7 @@ public class MainPage : ContentPage, IMssGrafik, IEngineGameGrafik {
     }
 
     /// <summary>
-    /// A dialog of three lines; its Ok brings back the level board.
+    /// A dialog of the given lines; its Ok brings back the level board.
     /// </summary>
     private void ShowDialog(string id, params string[] lines) {
         var dlg = new InfoDlg(layout, dialogContainer, this, id, boardStyle,

@@ -35,7 +35,7 @@ namespace WelmeTor
 
         public void Add(string key, DateTime value) => Add(key, value.ToString("o", CultureInfo.InvariantCulture));
 
-        public int Int(string key) => this[key] == null ? 0 : this[key].ToInt();
+        public int Int(string key) => this[key].ToInt();
 
         public DateTime DateTime(string key, DateTime defaultValue)
             => System.DateTime.TryParse(this[key], CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out var d) ? d : defaultValue;
