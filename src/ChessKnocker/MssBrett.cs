@@ -44,8 +44,10 @@ internal class MssBrett
     /// </summary>
     public bool SelectLevel(Feld square)
     {
+        if (lp.State(new LevelCoords(BrettNum, square)) != MssLevel.STATE_OPEN_RED)
+            return false;
         var level = Level(square);
-        if (level == null || level.LevelState != MssLevel.STATE_OPEN_RED)
+        if (level == null)
             return false;
         Cursor = new LevelCoords(BrettNum, square);
         CurrentLevel = level;

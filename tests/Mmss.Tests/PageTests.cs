@@ -102,6 +102,8 @@ public class PageTests : PageTest
     public void SolvingALevelGivesPointsAndOpensNewLevels()
     {
         Start();
+        Tap("A2");   // closed: nothing happens
+        Assert.Equal(MssState.LevelbrettWarteAufAuswahl, MssSpiel.Instance.State);
         Tap("A1", "E4", "D6");
         Assert.Equal("N", Glyph("D6"));
         Assert.Equal("l", Glyph("A6"));   // the opponent's answer b7a6
