@@ -22,7 +22,6 @@ public class LevelTests : AppDataTest
         Assert.Equal("Springergabel", level.Name);
         Assert.Equal(3, level.PuzzleSet.Puzzles.Count);
         Assert.Equal("SgA11", level.PuzzleSet.Puzzles[0].LichessId);
-        Assert.Null(lp.Level(Lc("1A5")));
 
         // the app-data copy is the one read, also by a new provider
         level.PuzzleSet.Puzzles[0].Tries = 7;

@@ -123,6 +123,8 @@ public class PageTests : PageTest
         Assert.Matches("Punkte: 1\\d\\d\"", Header);
         Assert.Equal("Spr", Bf("A1").Children.OfType<Label>().First().Text);
         Assert.False(Bf("A1").Children.OfType<Label>().First().AnimationIsRunning("BlinkSlowly"));
+        Tap("A2", "F1", "D2", "D2", "B1");   // A2, tapped while closed, now plays: the fork f1d2 wins the rook
+        Assert.Matches("Springergabel   \\+\\d+   Punkte", Header);
     }
 
     [Fact]
@@ -185,9 +187,6 @@ public class EngineGamePageTests : PageTest
     public EngineGamePageTests()
     {
         current.SetValue(null, ((AppStyle[])typeof(AppStyle).GetField("Styles", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))[0]);
-        // the first style's board data is not shipped: its names come from the shipped board's
-        Directory.CreateDirectory(Path.Combine(AppData, "B1"));
-        File.Copy(Path.Combine(AppContext.BaseDirectory, "Resources", "Raw", "S1", "names.txt"), Path.Combine(AppData, "B1", "names.txt"));
         MyDb.Instance = (MyDb)Activator.CreateInstance(typeof(MyDb), true);
     }
 
@@ -245,5 +244,7 @@ public class EngineGamePageTests : PageTest
         TapButton("Ok");
         Assert.Equal(MssState.LevelbrettWarteAufAuswahl, MssSpiel.Instance.State);
         Assert.Contains(Host.ScreenLines(), l => l.StartsWith("Button \"Partie spielen\""));
+        Tap("A1");                            // the first style's board 1 is packaged: its level opens
+        Assert.Equal(MssState.AufgabeOffen, MssSpiel.Instance.State);
     }
 }
