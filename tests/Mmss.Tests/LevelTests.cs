@@ -138,6 +138,8 @@ public class LevelTests : AppDataTest
         Assert.Equal(new DateTime(2024, 3, 9), AppStyle.DateFromKürzelAndVersion("SG-240309"));
         Assert.Equal(new DateTime(2024, 3, 9, 15, 30, 0), AppStyle.DateFromVersion("240309T1530"));
         Assert.Equal(new DateTime(2018, 4, 11), AppStyle.DateFromKürzelAndVersion("SG"));
+        Assert.Matches(@"^\d{6}T\d{4}$", AppStyle.VersionNumber);   // the build's UTC time
+        Assert.InRange(AppStyle.BuildDate, DateTime.UtcNow.AddDays(-1), DateTime.UtcNow);
         Assert.Equal("SG", AppStyle.Current.Kürzel);
 
         var mittel = AnimationStyle.Styles.Single(s => s.Name == "mittel");
