@@ -71,8 +71,7 @@ public class MainPage : ContentPage, IMssGrafik, IEngineGameGrafik {
         clockTimer = Dispatcher.CreateTimer();
         clockTimer.Interval = TimeSpan.FromSeconds(1);
         clockTimer.Tick += (s, e) => OnClockTick();
-        var animationName = ini.ReadValue("Einstellungen", "AnimationStyle", "mittel");
-        AnimationStyle = AnimationStyle.Styles.FirstOrDefault(s => s.Name == animationName) ?? AnimationStyle.Styles.First(s => s.Name == "mittel");
+        AnimationStyle = AnimationStyle.Styles.First(s => s.Name == "mittel");
         pfeil = new LastMovePfeilDrawable(this, MssSpiel.Instance, graphicsView, OnFeld, () => lastMove);
         LevelProvider = new MssLevelProvider(this);
         PlaceViews();
@@ -94,7 +93,7 @@ public class MainPage : ContentPage, IMssGrafik, IEngineGameGrafik {
     public double ReallyAvailableScreenHeightDiu => Height > 0 ? Height : 640;
 
     /// <summary>
-    /// Read once from the IniFile, at the start: the arrow reads it at every drawing.
+    /// The "mittel" style: the arrow reads it at every drawing.
     /// </summary>
     public AnimationStyle AnimationStyle { get; }
 
@@ -330,7 +329,7 @@ public class MainPage : ContentPage, IMssGrafik, IEngineGameGrafik {
     /// </summary>
     private void StartEngineGame() {
         Personality.CreatePlayers("DE");
-        var human = new HumanPersonality(new RatingSet(ini.ReadValue("Spieler", "Ratings", ""), BlindTyp.None));
+        var human = new HumanPersonality(new RatingSet("", BlindTyp.None));
         var zk = Zeitkontrolle.Zeitkontrollen.First(z => z.ToButtonStr == "5 + 3");
         var pers = Personality.Players.MinBy(p => Math.Abs(p.OuterElo - human.Ratings[zk.Typ].Rating));
         StopBlinking();

@@ -11,7 +11,6 @@ namespace PuzzlePecker {
     public class LichessPuzzle {
         public LichessPuzzle(PuzzleBase puba) {
             PuzzleType = PuzzleType.LichessPuzzle;
-            Id = puba.LichessId;
             Fen = puba.Field(1);
             Motifs = puba.Tags.ToLiro();
             Moves = new Li<Move>();
@@ -19,14 +18,13 @@ namespace PuzzlePecker {
             foreach (var uci in puba.Field(2).SplitToWords()) {
                 var move = ChessUtilities.MoveFromUci(uci, board.WhoseTurn);
                 if (!board.MakeMove(move, true)) {
-                    ExLogger.Instance.LogError($"Illegal move {uci} in {Id}");
+                    ExLogger.Instance.LogError($"Illegal move {uci} in {puba.LichessId}");
                     break;
                 }
                 Moves.Add(move);
             }
         }/// ctor
 
-        public string Id { get; }
         public string Fen { get; protected set; }
         public Li<Move> Moves { get; protected set; }
         public Liro<string> Motifs { get; protected set; }

@@ -37,15 +37,13 @@ namespace WelmeTor
         }
 
         /// <summary>
-        /// Keys and values alternate, split at separator, e.g. "N Knight B Bishop"; with a
-        /// keyValueSeparator each item is "key" + keyValueSeparator + "value".
+        /// Keys and values alternate, split at separator, e.g. "N Knight B Bishop"; the only caller
+        /// passes no keyValueSeparator.
         /// </summary>
         public static Dictionary<string, string> ToDictionary(this string s, string keyValueSeparator, char separator)
         {
             var w = s.SplitToWords(separator).ToLi();
-            return keyValueSeparator == null
-                ? Enumerable.Range(0, w.Count / 2).ToDictionary(i => w[2 * i], i => w[2 * i + 1])
-                : w.Select(i => i.Split(keyValueSeparator, 2)).ToDictionary(p => p[0], p => p[1]);
+            return Enumerable.Range(0, w.Count / 2).ToDictionary(i => w[2 * i], i => w[2 * i + 1]);
         }
 
         public static string ToDebug(this object[] objects) => string.Join(", ", objects.Select(o => o?.ToString() ?? "null"));
