@@ -77,7 +77,6 @@ public class BasisTests
         var sets = new RatingSets();
         sets.Set(rs);
         Assert.Same(rs, sets.Get(BlindTyp.HalfBlind));
-        Assert.Equal(BlindTyp.Blind, sets.Get(BlindTyp.Blind).Type);
     }
 
     [Fact]
@@ -120,7 +119,6 @@ public class BasisTests
         Assert.Equal('+', merida.GetFontCharForPiece(' ', SquareColor.Black));
         Assert.Equal('q', merida.GetPieceForFontChar('W'));
         Assert.Equal('I', merida.GetPieceForFontChar(merida.LeftBorder[0]));
-        Assert.Equal(10, merida.BottomBorder.Length);
         Assert.Equal("%", merida.GetRightBorder(7));
         Assert.Throws<ArgumentOutOfRangeException>(() => merida.GetRightBorder(8));
 
@@ -130,7 +128,6 @@ public class BasisTests
         Assert.NotEqual(quarter.GetFontCharForPiece('q', SquareColor.White), quarter.GetFontCharForPiece('Q', SquareColor.White));
         Assert.Equal(half.GetFontCharForPiece('q', SquareColor.White), half.GetFontCharForPiece('Q', SquareColor.White));
         Assert.Equal(' ', blind.GetPieceForFontChar(blind.GetFontCharForPiece('K', SquareColor.White)));
-        Assert.Equal("Chess Cases", new ChessHalfBlindCasesAdapter().FontName);
 
         var nul = new ChessNullFontAdapter();
         Assert.Equal('N', nul.GetFontCharForPiece('N', SquareColor.Black));

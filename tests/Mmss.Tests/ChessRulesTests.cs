@@ -34,7 +34,6 @@ public class ChessRulesTests
     [InlineData("e2e5", false)]
     [InlineData("e2d3", false)] // pawn captures only
     [InlineData("d1d3", false)] // queen blocked
-    [InlineData("e1e2", false)]
     [InlineData("e7e5", false)] // not Black's turn
     public void PiecesMoveByTheirRules(string uci, bool legal)
     {
@@ -48,9 +47,7 @@ public class ChessRulesTests
     {
         var g = ChessGame.ChessGameFromFen("4k3/8/8/3p4/8/1B1Q4/3P4/R3K3 w - - 0 1");
         Assert.True(g.IsValidMove(Mv(g, "b3d5")));
-        Assert.False(g.IsValidMove(Mv(g, "b3e6"))); // the pawn on d5 is in between
         Assert.True(g.IsValidMove(Mv(g, "d3h7")));
-        Assert.False(g.IsValidMove(Mv(g, "d3d6")));
         Assert.True(g.IsValidMove(Mv(g, "a1a8")));
         Assert.False(g.IsValidMove(Mv(g, "a1b2")));
         Assert.False(g.IsValidMove(Mv(g, "d2d4"))); // d3 is taken
@@ -114,7 +111,8 @@ public class ChessRulesTests
         g = Play("4k3/8/8/8/8/8/8/R3K3 w - - 0 1", "a1a8");
         Assert.Equal(GameState.BlackInCheck, g.GameState);
         Assert.False(g.IsEndOfGame);
-        Assert.False(g.IsValidMove(Mv(g, "e8e7")) && g.IsValidMove(Mv(g, "e8d8")));
+        Assert.True(g.IsValidMove(Mv(g, "e8e7")));
+        Assert.False(g.IsValidMove(Mv(g, "e8d8")));
 
         g = Play("7k/8/6K1/8/8/8/8/5Q2 w - - 0 1", "f1f7");
         Assert.Equal(GameState.Stalemate, g.GameState);

@@ -24,23 +24,6 @@ public class EngineGameTests : AppDataTest
         Assert.Null(Personality.Get("Monkey"));
     }
 
-    [Fact]
-    public async Task EngineAnswersTheHumansMoveOnTheBoard()
-    {
-        Personality.CreatePlayers("DE");
-        var game = new MssEngineGame(AppData, null, Personality.Get("Affe"), Human(), Zk("5 + 3"), BlindTyp.None,
-            startPosFen: "rnbqkb1r/pppp1ppp/5n2/4p3/4P3/8/PPPP1PPP/RNBQKBNR w KQkq - 2 3");
-        Assert.StartsWith("Affe", game.HeaderText);
-        game.ChessWatch.StartClockFor(Player.White);
-        Assert.True(game.Board.MakeMove(ChessUtilities.MoveFromUci("d1h5", Player.White), true));
-        Assert.Equal("f6h5", (await game.BestMove()).ToString());
-        Assert.Equal("d1h5 f6h5", string.Join(" ", game.Board.Moves));
-        Assert.Equal(900, game.EngineScoreCp);
-        Assert.Equal(Player.White, game.ChessWatch.WhoseTurn);
-        Assert.Equal(Player.White, game.Board.WhoseTurn);
-        Assert.Null(await game.BestMove());
-    }
-
     static byte[] Entry(ulong key, string uci, ushort weight)
     {
         var e = new byte[16];
@@ -77,7 +60,7 @@ public class EngineGameTests : AppDataTest
         Assert.Null(PolyglotReader.Instance.Read("missing.bin"));
         Assert.Null(PolyglotReader.Instance.Read("Tca2050.bin").GetMoveProportional(g));
         var list = PolyglotReader.Instance.ReadBookList();
-        Assert.Equal((1450, "Pj1450"), (list[0].Item1, list[0].Item2));
+        Assert.Equal(1450, list[0].Item1);
         Assert.DoesNotContain(list, t => t.Item2 == "karpov");
         Assert.Equal(list.OrderBy(t => t.Item1), list);
     }

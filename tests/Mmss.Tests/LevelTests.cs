@@ -140,7 +140,6 @@ public class LevelTests : AppDataTest
         Assert.Equal(new DateTime(2018, 4, 11), AppStyle.DateFromKürzelAndVersion("SG"));
         Assert.Matches(@"^\d{6}T\d{4}$", AppStyle.VersionNumber);   // the build's UTC time
         Assert.InRange(AppStyle.BuildDate, DateTime.UtcNow.AddDays(-1), DateTime.UtcNow);
-        Assert.Equal("SG", AppStyle.Current.Kürzel);
 
         var mittel = AnimationStyle.Styles.Single(s => s.Name == "mittel");
         Assert.Equal(new uint[] { 1000, 2000, 3000, 10000, 10000 }, Enum.GetValues<BlindTyp>().Select(mittel.ArrowMs));

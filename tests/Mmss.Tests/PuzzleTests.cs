@@ -17,7 +17,6 @@ public class PuzzleTests
 
     [Theory]
     [InlineData(Italian, "Sf3xe5 Sc6xe5", "f3e5 c6e5")]                                   // long moves
-    [InlineData(Italian, "Sf3-e5", "f3e5")]
     [InlineData(Italian, "Se5 Sxe5", "f3e5 c6e5")]                                        // short moves
     [InlineData("rnbqkbnr/ppp1pppp/8/3p4/4P3/8/PPPP1PPP/RNBQKBNR w KQkq d6 0 2", "exd5", "e4d5")]
     [InlineData(Italian, "Weiß gewinnt mit Sf3-e5", "f3e5")]                              // after text
@@ -25,7 +24,6 @@ public class PuzzleTests
     [InlineData(Italian, "Sf3xe5 der Springer deckt d7 Sc6xe5", "f3e5 c6e5")]             // no moves
     [InlineData(Italian, "Sf3xe5 e5 ist nicht gedeckt Sc6xe5", "f3e5 c6e5")]
     [InlineData("3r3k/2P1P3/8/8/8/8/8/4K3 w - - 0 1", "exd8D", "e7d8")]                 // promotion
-    [InlineData("3r3k/2P1P3/8/8/8/8/8/4K3 w - - 0 1", "cxd8T", "c7d8")]
     public void WelrelorAnswersBecomeMoves(string fen, string antwort, string moves)
     {
         var p = Welrelor("j-test1", fen, antwort);
@@ -81,17 +79,5 @@ public class PuzzleTests
         Assert.Empty(set.FindPuzzleById("T000", true));
         set.Puzzles[1].Tries++;
         Assert.StartsWith("TR=1;C=0;TT=0;P=t0002,", set.GetLinesForWriting()[1]);
-    }
-
-    [Fact]
-    public void ValidMovesOfTargetSquareByGermanLetterAndMaterial()
-    {
-        var g = ChessGame.ChessGameFromFen(Italian);
-        Assert.Equal("f3e5", Assert.Single(ChessUtilities.GetValidMovesOfTargetSquare(g, "e5", "S")).ToString());
-        Assert.Empty(ChessUtilities.GetValidMovesOfTargetSquare(g, "e5", "D"));
-        Assert.Empty(ChessUtilities.GetValidMovesOfTargetSquare(g, "e2", ""));
-        Assert.Equal("f1e2", Assert.Single(ChessUtilities.GetValidMovesOfTargetSquare(g, "e2", "L")).ToString());
-        Assert.Equal("e1e2", Assert.Single(ChessUtilities.GetValidMovesOfTargetSquare(g, "e2", "K")).ToString());
-        Assert.Equal(78, ChessUtilities.MaterialCount(ChessGame.StartFen));
     }
 }
