@@ -22,8 +22,8 @@ namespace AlveBex
             // Built on demand rather than in the constructor because it calls abstract members
             // that subclass constructors fill in first.
             if (dict == null) Initialize();
-            // Throws KeyNotFoundException for any glyph not produced by the tables or the first
-            // border characters.
+            // Throws KeyNotFoundException for any glyph not produced by the tables or the side
+            // borders.
             return dict[fontChar];
         }
 
@@ -36,10 +36,10 @@ namespace AlveBex
             InitWhitePieces();
             InitBlackPieces();
             InitPiece(' ');
-            // Only the first character of each side border is registered, so mapping back assumes
-            // every row uses the same left and right glyph.
-            dict[LeftBorder[0]]  = LeftBorderPseudoFen;
-            dict[RightBorder[0]] = RightBorderPseudoFen;
+            // Every character of each side border is registered, since a font may use a distinct
+            // glyph per rank.
+            foreach (char c in LeftBorder) dict[c] = LeftBorderPseudoFen;
+            foreach (char c in RightBorder) dict[c] = RightBorderPseudoFen;
 
         }
 

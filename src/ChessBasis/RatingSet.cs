@@ -24,6 +24,7 @@ public class RatingSet
             array[i] = new(parts[i]);
          else
             array[i] = new("");
+      (Bullet, Blitz, Rapid, Classical, Untimed) = (array[0], array[1], array[2], array[3], array[4]);
    }
 
    public EloGlickoRating this[Zeitkontrolle.ZkTyp zktyp]

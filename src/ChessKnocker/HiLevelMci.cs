@@ -99,9 +99,9 @@ namespace ChessKnocker
                     await Task.Delay(100);
                 }
             }
-            // Takes the text after "bestmove "; a line like "bestmove e2e4 ponder e7e5" gives
-            // "e2e4 ponder e7e5", and CreateMove only reads the first five characters.
-            return read.Length > 10 ? read.Split(' ', 2)[1] : read;
+            // Takes the move after "bestmove "; a line like "bestmove e2e4 ponder e7e5" gives
+            // "e2e4", without the ponder suggestion.
+            return read.Length > 10 ? read.Split(' ')[1] : read;
         }
 
 

@@ -144,12 +144,17 @@ namespace ChessKnocker
         public Task<bool> Show()
         {
             // Uses the same test as SetView, so the container is made visible only when content
-            // was actually laid out.
+            // was actually laid out; a suppressed dialog closes at once, so its task completes.
+            var task = TaskCompletionSource?.Task;
             if (ShallShowAlways || (FuncReadShallShow(Id) && ShallShowNow()))
             {
                 container.IsVisible = true;
             }
-            return TaskCompletionSource?.Task;
+            else
+            {
+                Close();
+            }
+            return task;
         }
 
         /// <summary>

@@ -75,10 +75,11 @@ public class MssLevelProvider
     {
       states.Remove(kvp.Key);
     }
-    // Re-adds B0 for this board only, then re-seeds every square of every board with state 1; with
-    // a null source no saved state is applied.
+    // Re-adds B0 for this board only, then re-seeds the squares of this board with state 1, so the
+    // other boards keep their progress.
     AddB0s([brettNum]);
-    ReadLevelStatesFrom(null);
+    foreach (var square in GetBrettloseLevelCoords().Where(s => !s.EndsWith('0')))
+      states[new LevelCoords(brettNum, square)] = 1;
   }
 
   public void OpenLevels(LevelCoords cursor)
@@ -562,7 +563,7 @@ public class MssLevelProvider
   {
     foreach (var brett in BrettNummern)
     {
-      CopyBrettFromAssets(brett, 0);
+      CopyBrettFromAssets(brett, flags);
     }
   }
   public void CopyBrettFromAssets(int brettNum, int flags) // 1 = shortened Version

@@ -66,9 +66,10 @@ internal class MssSpiel : IMssSpiel
         {
             this.grafik = grafik;
 
-            State = MssState.LevelbrettWarteAufAuswahl;
             brett = new(grafik.LevelProvider, brettNum, null, null, false);
             Punkte = 0;
+            // The board and points are set first, because the State setter saves them.
+            State = MssState.LevelbrettWarteAufAuswahl;
             grafik.StarteSpiel();
             Run();
         }

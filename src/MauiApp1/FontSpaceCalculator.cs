@@ -80,10 +80,9 @@ namespace MauiApp1
                     }
                     // choose next font size
                     topMargin -= 2;
-                    // Each narrower step takes 2 from the top margin and adds the same 2 to the
-                    // space, so margin and space stay in step. After four steps the margin is 5 -
-                    // 8 = -3.
-                    finalSpaceAvail += 2;
+                    // Each narrower step takes 2 from the top margin, which the next measure of
+                    // the question counts, so no space is added here. After four steps the margin
+                    // is 5 - 8 = -3.
                 }
                 // Clamps the top margin to -10 and credits the whole drop as space. For example, a
                 // margin of -3 gives 7 more units, because 10 + (-3) = 7.
@@ -116,12 +115,12 @@ namespace MauiApp1
                         }
                     }
                 }
-                // Removing the top bar frees the 20 units still left after the earlier cut. The
-                // code credits 34 here, so the total credited for the bar is 12 + 34 = 46.
+                // Removing the top bar frees the 20 units still left after the earlier cut, so the
+                // total credited for the bar is 12 + 20 = 32.
                 if (ySpaceNeeded > finalSpaceAvail) {
-                    // ok, another 34 pixel
+                    // ok, another 20 pixel
                     topBarHeight = 0;
-                    finalSpaceAvail += 34;
+                    finalSpaceAvail += 20;
                 }
                 // This last resort can push the margin below the -10 clamp, to -20.
                 if (ySpaceNeeded > finalSpaceAvail) {

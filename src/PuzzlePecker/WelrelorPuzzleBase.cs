@@ -49,7 +49,7 @@ namespace PuzzlePecker {
                 }
                 spuzzle += ",";
 
-                Frage = diss["FRAGE"].Trim('%', ' ');
+                Frage = diss["FRAGE"]?.Trim('%', ' ') ?? "";
                 // A missing answer becomes empty so that parsing the moves still gets a string.
                 Antwort = diss["ANTWORT"]?.Trim('%', ' ') ?? "";
                 Extra2 = diss["Extra_2"];

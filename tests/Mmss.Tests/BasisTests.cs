@@ -73,6 +73,7 @@ public class BasisTests
         Assert.Equal(db, rs.ToDbString());
         Assert.Equal(1720, rs[Zeitkontrolle.ZkTyp.Rapid].Rating);
         Assert.Equal(-12.5, rs[Zeitkontrolle.ZkTyp.Bullet].LastChange);
+        Assert.Same(rs[Zeitkontrolle.ZkTyp.Rapid], rs.Rapid);
         Assert.Equal("1500,0;1500,0;1500,0;1500,0;1500,0", new RatingSet("", BlindTyp.None).ToDbString());
         var sets = new RatingSets();
         sets.Set(rs);
@@ -131,7 +132,9 @@ public class BasisTests
 
         var nul = new ChessNullFontAdapter();
         Assert.Equal('N', nul.GetFontCharForPiece('N', SquareColor.Black));
-        Assert.Equal("\\\\", new ChessAlpha2Adapter().GetRightBorder(3));
+        var alpha2 = new ChessAlpha2Adapter();
+        Assert.Equal("\\\\", alpha2.GetRightBorder(3));
+        Assert.Equal('I', alpha2.GetPieceForFontChar(alpha2.GetLeftBorder(7)[0]));   // a glyph per rank
         Assert.Equal('r', new ChessISDiagramAdapter().GetPieceForFontChar(new ChessISDiagramAdapter().GetFontCharForPiece('r', SquareColor.White)));
     }
 }

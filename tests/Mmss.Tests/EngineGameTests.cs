@@ -79,6 +79,16 @@ public class EngineGameTests : AppDataTest
         Assert.StartsWith("r1bqkb1r/pppp1ppp/2n2n2/4p3/2B1P3/5N2/PPPP1PPP/RNBQ1RK1 b kq", castle.Fen);
     }
 
+    [Fact]
+    public async Task EngineBestMoveDropsThePonderSuggestion()
+    {
+        var mci = (HiLevelMci)Activator.CreateInstance(typeof(HiLevelMci), true);
+        mci.WriteLine("info depth 5 score cp 31 pv g1f3 g8f6");
+        mci.WriteLine("bestmove g1f3 ponder g8f6");
+        var move = await mci.BestMove(ChessGame.ChessGameFromFen(ChessGame.StartFen), new ChessWatch(Zk("5 + 3"))).WaitAsync(TimeSpan.FromSeconds(10));
+        Assert.Equal(("g1f3", 31), (move?.ToString(), mci.EngineScoreCp));
+    }
+
     static DbGameData Data(string fen, IPersonality white, IPersonality black, BlindTyp bt = BlindTyp.None, string zk = "5 + 3")
         => new(ChessGame.ChessGameFromFen(fen), Zk(zk), white, black, bt);
 

@@ -173,6 +173,13 @@ public class PageTests : PageTest
         var longFont = fsc.FontsForQuestion(string.Concat(Enumerable.Repeat("Welcher Zug gewinnt hier Material? ", 12)), q).QuestionFont;
         Assert.Equal("OpenSans-Regular.ttf", shortFont.Name);
         Assert.True(longFont.TotalWidthFaktor < shortFont.TotalWidthFaktor);
+        // nothing fits: the space is credited once for the margin below its last measure (-7 to -20) and the bar's 32
+        var tooLong = fsc.FontsForQuestion(string.Concat(Enumerable.Repeat("Welcher Zug gewinnt hier Material? ", 40)), q);
+        Assert.Equal((-20, 0, fsc.YSpaceForQuestionAndChoicesDiu + 13 + 32), (tooLong.TopMargin, tooLong.TopBarHeightRequest, tooLong.YSpaceAvailable));
+
+        // a dialog that is not to be shown again completes at once
+        var shown = new InfoDlg(new AbsoluteLayout(), new AbsoluteLayout(), Page, "x", new BoardStyle(), _ => false, (_, _) => { }, true, true).Show();
+        Assert.True(shown.IsCompleted);
     }
 }
 

@@ -46,6 +46,9 @@ public class PuzzleTests
         Assert.Equal(q.Choices[1], q.CorrectQuestion);
         Assert.Equal("b.", q.Answer);
 
+        var noQuestion = new WelrelorPuzzle(new WelrelorPuzzleBase("TR=0;C=0;TT=0;P=j-test2,ANTWORT:Se5%^Fen:" + Italian + "%^Level:1%", 0));
+        Assert.Equal(("", "f3e5"), (noQuestion.Question.Text, Moves(noQuestion)));
+
         Assert.True(new WelrelorPuzzleBase("TR=0;C=0;TT=0;P=j-jhVnf,FRAGE:x%^ANTWORT:Se5%^Fen:" + Italian + "%^Level:1%", 0).IsInvalid);
         Assert.True(new WelrelorPuzzleBase("TR=0;C=0;TT=0;P=j-other,FRAGE:x%^ANTWORT:Se5%^Level:1%", 0).IsInvalid);
     }
