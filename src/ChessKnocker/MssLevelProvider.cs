@@ -78,8 +78,8 @@ public class MssLevelProvider
     // Re-adds B0 for this board only, then re-seeds the squares of this board with state 1, so the
     // other boards keep their progress.
     AddB0s([brettNum]);
-    foreach (var square in GetBrettloseLevelCoords().Where(s => !s.EndsWith('0')))
-      states[new LevelCoords(brettNum, square)] = 1;
+    foreach (var lc in GetPossibleLevelCoords(brettNum).Where(lc => !IsDebugLevel(lc)))
+      states[lc] = 1;
   }
 
   public void OpenLevels(LevelCoords cursor)
