@@ -178,9 +178,9 @@ namespace ChessKnocker
 
         private void SetOption(string optionName, string value)
         {
-            var language = $"setoption name {optionName} value {value}";
-            ExLogger.Instance.LogInfo(language);
-            WriteLineToMc(language);
+            var command = $"setoption name {optionName} value {value}";
+            ExLogger.Instance.LogInfo(command);
+            WriteLineToMc(command);
         }
 
         private static object messagesToMcLock = new object();

@@ -33,7 +33,7 @@ namespace ChessKnocker
             BoardEdgeStyleChanged();
             this.funcFeldClick = funcFeldClick;
             this.funcGetLastMove = funcGetLastMove;
-            lightColor = SetColor(1f, (Color)ResourceHelper.FindResource(view, "LightFeldBackground"));
+            lightColor = TintedColor(1f, (Color)ResourceHelper.FindResource(view, "LightFeldBackground"));
             this.view = view;
             view.Drawable = this;
             view.StartInteraction += OnStartInteraction;
@@ -48,11 +48,11 @@ namespace ChessKnocker
             inverseBorderDelta = new VAPointD(-delta, -delta);
         }
 
-        private static Color SetColor(float A, Color color)
+        private static Color TintedColor(float alpha, Color color)
         {
             // Values can leave the 0..1 range; green is pushed up by a full unit to tint the light
             // square color.
-            return new Color(color.Red - 0.25f, color.Green + 1.0f, color.Blue - 0.25f, A);
+            return new Color(color.Red - 0.25f, color.Green + 1.0f, color.Blue - 0.25f, alpha);
         }
 
 

@@ -79,11 +79,11 @@ namespace ChessKnocker {
         }/// OpenAppPackageFile
 
         /// <summary>
-        /// With isAlreadyScrypted true, the content is written unchanged even to .lvlx.
+        /// With isAlreadyEncrypted true, the content is written unchanged even to .lvlx.
         /// </summary>
-        public void WriteAllText(string fullPath, string content, bool isAlreadyScrypted = false) {
+        public void WriteAllText(string fullPath, string content, bool isAlreadyEncrypted = false) {
             fullPath = GetFullPathX(fullPath);
-            if (!isAlreadyScrypted && fullPath.EndsWith(".lvlx")) {
+            if (!isAlreadyEncrypted && fullPath.EndsWith(".lvlx")) {
                 content = Encryptor.Instance.ShortenAndEncrypt(content);
             }
             File.WriteAllText(fullPath, content);

@@ -206,13 +206,13 @@ public class MssLevelProvider
     LevelCoords ret = null;
     // Skips finished levels and negative ranks; returns null when the file has no unfinished
     // level.
-    var withBarehuehneHidden = states.Keys.Where(k => k.FileRank.X == c.FileRank.X &&
+    var unfinishedInFile = states.Keys.Where(k => k.FileRank.X == c.FileRank.X &&
             k.Brett == c.Brett && !LevelProviderLevelInfo.SIsFinished(states[k]) &&
             !(k.FileRank.Y < 0)).ToLi();
-    if (!withBarehuehneHidden.IsEmpty)
+    if (!unfinishedInFile.IsEmpty)
     {
-      int minRank = withBarehuehneHidden.Min(k => k.FileRank.Y);
-      ret = withBarehuehneHidden.FirstOrDefault(k => k.FileRank.Y == minRank);
+      int minRank = unfinishedInFile.Min(k => k.FileRank.Y);
+      ret = unfinishedInFile.FirstOrDefault(k => k.FileRank.Y == minRank);
     }
     return ret;
   }

@@ -82,14 +82,14 @@ class BrettFeld : AbsoluteLayout {
         // from it.
         this.fontFeldSize = this.labelForPieces.FontSize = fontFeldSize;
         var rBox = new Rect(0, 0, feldSize, feldSize);
-        var rLocha = new Rect(bfDelta, bfDelta, fontFeldSize, fontFeldSize);
+        var rLabel = new Rect(bfDelta, bfDelta, fontFeldSize, fontFeldSize);
         AbsoluteLayout.SetLayoutBounds(boxForLevels, rBox);
-        AbsoluteLayout.SetLayoutBounds(labelForLevels, rLocha);
+        AbsoluteLayout.SetLayoutBounds(labelForLevels, rLabel);
         // This must match the constructor's flag; otherwise boxForPieces is null when its bounds
         // are set.
         if (!isForLevelDescription) {
             AbsoluteLayout.SetLayoutBounds(boxForPieces, rBox);
-            AbsoluteLayout.SetLayoutBounds(labelForPieces, rLocha);
+            AbsoluteLayout.SetLayoutBounds(labelForPieces, rLabel);
         }
     }
 

@@ -56,14 +56,14 @@ namespace MauiApp1
 
         public FontSpaceData FontsForQuestion(string labelText, Question q) {
             try {
-                FontSizeDef fQn = DefaultFontForChoices;
+                FontSizeDef fChoices = DefaultFontForChoices;
                 int topMargin = defaultTopMargin;
                 int topBarHeight = defaultTopBarHeight;
                 int nQLines = 1;        // minimum
                 int ySpaceNeeded = 0;
                 // Choice heights are measured with the default choices font. The first loop varies
                 // only the question font, so this sum is the same on every pass.
-                var ySpaceChoices = GetYSpaceChoices(fQn, q);
+                var ySpaceChoices = GetYSpaceChoices(fChoices, q);
                 int finalSpaceAvail = YSpaceForQuestionAndChoicesDiu;
                 FontSizeDef? finalFSd = null;
                 foreach (FontSizeDef fsd in fontsWithWidth) {
@@ -105,8 +105,8 @@ namespace MauiApp1
                     // try smaller question font
                     int ySpaceNeededUpToChoices = ySpaceNeeded - ySpaceChoices.Sum();
                     foreach (FontSizeDef fsd in fontsWithWidth) {
-                        fQn = fsd;
-                        ySpaceChoices = GetYSpaceChoices(fQn, q);
+                        fChoices = fsd;
+                        ySpaceChoices = GetYSpaceChoices(fChoices, q);
                         // The question part is held fixed, so only the three choice rows change as
                         // each choices font is tried.
                         ySpaceNeeded = ySpaceNeededUpToChoices + ySpaceChoices.Sum();
@@ -133,7 +133,7 @@ namespace MauiApp1
                 // best effort and not a guarantee.
                 FontSpaceData fsp = new FontSpaceData {
                     QuestionFont = finalFSd,
-                    ChoicesFont = fQn,
+                    ChoicesFont = fChoices,
                     TopMargin = topMargin,
                     TopBarHeightRequest = topBarHeight,
                     YSpaceChoicesPerLine = ySpaceChoices,

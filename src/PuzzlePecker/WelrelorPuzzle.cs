@@ -88,61 +88,61 @@ namespace PuzzlePecker {
         /// gedeckt" as a move to a5. So long moves and non-move phrases are tried first.
         /// </summary>
         private string ParseNextZug(ChessGame board, string a) {
-            var ddd = reLangerZug.Match(a);
-            if (ddd.Success) {
-                var possmoves = GetValidMovesOfTargetSquare(board, ddd.Groups[3].Value, ddd.Groups[1].Value);
+            var match = reLangerZug.Match(a);
+            if (match.Success) {
+                var possmoves = GetValidMovesOfTargetSquare(board, match.Groups[3].Value, match.Groups[1].Value);
                 // The source square is used only to pick among several candidates.
                 if (possmoves.Count > 1) {
-                    var quellfeld = Feld.Create(ddd.Groups[2].Value);
+                    var quellfeld = Feld.Create(match.Groups[2].Value);
                     possmoves = possmoves.Where(m => m.Source == quellfeld).ToLi();
                 }
                 AddAndMakeMove(board, possmoves);
-                return ddd.Groups[4].Value;
+                return match.Groups[4].Value;
             }
-            ddd = reKeinZug.Match(a);
-            if (ddd.Success) {
-                return ddd.Groups[2].Value;
+            match = reKeinZug.Match(a);
+            if (match.Success) {
+                return match.Groups[2].Value;
             }
-            ddd = reKeinZug2.Match(a);
-            if (ddd.Success) {
-                return ddd.Groups[2].Value;
+            match = reKeinZug2.Match(a);
+            if (match.Success) {
+                return match.Groups[2].Value;
             }
-            ddd = reKeinZug3.Match(a);
-            if (ddd.Success) {
-                return ddd.Groups[2].Value;
+            match = reKeinZug3.Match(a);
+            if (match.Success) {
+                return match.Groups[2].Value;
             }
-            ddd = reKurzerZug.Match(a);
-            if (ddd.Success) {
-                var possmoves = GetValidMovesOfTargetSquare(board, ddd.Groups[2].Value, ddd.Groups[1].Value);
+            match = reKurzerZug.Match(a);
+            if (match.Success) {
+                var possmoves = GetValidMovesOfTargetSquare(board, match.Groups[2].Value, match.Groups[1].Value);
                 AddAndMakeMove(board, possmoves);
-                return ddd.Groups[3].Value;
+                return match.Groups[3].Value;
             }
-            ddd = reKurzerZug2.Match(a);
-            if (ddd.Success) {
-                var possmoves = GetValidMovesOfTargetSquare(board, ddd.Groups[2].Value, ddd.Groups[1].Value);
+            match = reKurzerZug2.Match(a);
+            if (match.Success) {
+                var possmoves = GetValidMovesOfTargetSquare(board, match.Groups[2].Value, match.Groups[1].Value);
                 AddAndMakeMove(board, possmoves);
-                return ddd.Groups[3].Value;
+                return match.Groups[3].Value;
             }
-            ddd = reLangerZugMitVorrede.Match(a);
-            if (ddd.Success) {
-                var possmoves = GetValidMovesOfTargetSquare(board, ddd.Groups[3].Value, ddd.Groups[1].Value);
+            match = reLangerZugMitVorrede.Match(a);
+            if (match.Success) {
+                var possmoves = GetValidMovesOfTargetSquare(board, match.Groups[3].Value, match.Groups[1].Value);
                 if (possmoves.Count > 1) {
-                    var quellfeld = Feld.Create(ddd.Groups[2].Value);
+                    var quellfeld = Feld.Create(match.Groups[2].Value);
                     possmoves = possmoves.Where(m => m.Source == quellfeld).ToLi();
                 }
                 AddAndMakeMove(board, possmoves);
-                return ddd.Groups[4].Value;
+                return match.Groups[4].Value;
             }
-            ddd = reKurzerZugMitVorrede.Match(a);
-            if (ddd.Success) {
-                var possmoves = GetValidMovesOfTargetSquare(board, ddd.Groups[2].Value, ddd.Groups[1].Value);
+            match = reKurzerZugMitVorrede.Match(a);
+            if (match.Success) {
+                var possmoves = GetValidMovesOfTargetSquare(board, match.Groups[2].Value, match.Groups[1].Value);
                 AddAndMakeMove(board, possmoves);
-                return ddd.Groups[3].Value;
+                return match.Groups[3].Value;
             }
-            ddd = reBauernSchlagzug.Match(a);
-            if (ddd.Success) {
-                string from = ddd.Groups[1].Value;
-                var possmoves = GetValidMovesOfTargetSquare(board, ddd.Groups[2].Value, "");
+            match = reBauernSchlagzug.Match(a);
+            if (match.Success) {
+                string from = match.Groups[1].Value;
+                var possmoves = GetValidMovesOfTargetSquare(board, match.Groups[2].Value, "");
                 if (possmoves.Count > 1) {
                     var mmoves = possmoves.Where(mm => mm.Source.Linie.ToString() == from[0].ToString().ToUpperInvariant()).ToLi();
                     // If the file filter is not unique, all candidates are kept and the first one
@@ -153,13 +153,13 @@ namespace PuzzlePecker {
                         ExLogger.Instance.LogError("Cannot parse " + a + " in " + Puba.LichessId);
                 }
                 AddAndMakeMove(board, possmoves);
-                return ddd.Groups[4].Value;
+                return match.Groups[4].Value;
             }
-            ddd = reKurzerZugNachZeilentrenner.Match(a);
-            if (ddd.Success) {
-                var possmoves = GetValidMovesOfTargetSquare(board, ddd.Groups[2].Value, ddd.Groups[1].Value);
+            match = reKurzerZugNachZeilentrenner.Match(a);
+            if (match.Success) {
+                var possmoves = GetValidMovesOfTargetSquare(board, match.Groups[2].Value, match.Groups[1].Value);
                 AddAndMakeMove(board, possmoves);
-                return ddd.Groups[3].Value;
+                return match.Groups[3].Value;
             }
 
             return null;

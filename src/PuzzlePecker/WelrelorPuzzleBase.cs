@@ -27,9 +27,9 @@ namespace PuzzlePecker {
             // '^'-separated key/value lines.
             var sa = SRawPuzzle.Split(',', 2);
             spuzzle = sa[0] + ",";
-            var din = sa[1].Split('^').Select(s => s.Trim('%', ' ')).ToLi();
+            var keyValueLines = sa[1].Split('^').Select(s => s.Trim('%', ' ')).ToLi();
             Diss diss = new Diss();
-            diss.FromLines(din, "", " %".ToCharArray());
+            diss.FromLines(keyValueLines, "", " %".ToCharArray());
 
             Fen = diss["Fen"];
             // An invalid entry leaves the question, answer, level and rating unset.
