@@ -5,7 +5,7 @@ public class King : Piece {
     int deltaX = move.GetAbsDeltaX();
     int deltaY = move.GetAbsDeltaY();
     // Any one-square step is accepted without looking at the board.
-    if (move.GetAbsDeltaX() <= 1 && move.GetAbsDeltaY() <= 1)
+    if (deltaX <= 1 && deltaY <= 1)
       return true;
     // Only a two-file move from the e-file home square can be castling, and never while either
     // side is in check.

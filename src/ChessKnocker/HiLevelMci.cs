@@ -62,12 +62,11 @@ namespace ChessKnocker
             }
             else
             {
-                WriteLineToMc($"position fen " + fen);
+                WriteLineToMc("position fen " + fen);
                 ExLogger.Instance.LogInfo("Fen=" + fen);
             }
 
-            var toWrite = $"go wtime {watch.MilliSecsLeft(Player.White)} btime {watch.MilliSecsLeft(Player.Black)} winc {watch.IncMilliSecs} binc {watch.IncMilliSecs}";
-            WriteLineToMc(toWrite);
+            WriteLineToMc($"go wtime {watch.MilliSecsLeft(Player.White)} btime {watch.MilliSecsLeft(Player.Black)} winc {watch.IncMilliSecs} binc {watch.IncMilliSecs}");
             var read = "";
             while (true)
             {
@@ -154,9 +153,9 @@ namespace ChessKnocker
             if (this.basePath is null)
             {
                 this.basePath = basePath;
-                var configFile = Path.Combine(PlayersDir, $"mc.cfg240309.json");
+                var configFile = Path.Combine(PlayersDir, "mc.cfg240309.json");
                 MadChessProgram._advancedConfigFilename = configFile;
-                MssLevelProvider.CopyFileFromAssets(SubdirPlayers, $"mc.cfg240309.json", -5, null, 16);
+                MssLevelProvider.CopyFileFromAssets(SubdirPlayers, "mc.cfg240309.json", -5, null, 16);
                 MadChessProgram.console = this;
                 // A background thread does not keep the process alive at exit.
                 uciThread = new Thread(MadChessProgram.MCMain) { Name = "UCI Asynchronous", IsBackground = true };

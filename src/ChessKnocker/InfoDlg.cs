@@ -116,12 +116,11 @@ namespace ChessKnocker
                             coBottom.Add(label, 1, 0);
                         }
                         {   // Ok button
-                            var okCommand = new Command(() => Close());
                             btOk = new Button
                             {
                                 Text = MainPage.Reso("Ok"),
                                 IsVisible = HasOk,
-                                Command = okCommand,
+                                Command = new Command(() => Close()),
                                 TextColor = label.TextColor,
                                 BackgroundColor = style.DialogEdgeColor
                             };

@@ -76,7 +76,7 @@ namespace ChessKnocker
             if (spiel.State == MssState.AufgabeOffen || spiel.State == MssState.EngineGameOn)
             {
                 var animationStyle = grafik.AnimationStyle;
-                ExLogger.Instance.LogInfo($"ICanvas.Draw called.");
+                ExLogger.Instance.LogInfo("ICanvas.Draw called.");
                 var lastMove = funcGetLastMove();
                 // Draw runs on every invalidate; the reference check stops the arrow from being
                 // drawn again and its fade from restarting for the same move.
@@ -88,7 +88,7 @@ namespace ChessKnocker
                     canvas.StrokeColor = lightColor;
                     canvas.StrokeLineCap = LineCap.Round;
                     DrawArrowForMove(canvas, lastMove);
-                    view.FadeTo((double)animationStyle.ArrowEndOpacity(grafik.CurrBlindTyp), animationStyle.ArrowMs(grafik.CurrBlindTyp), Easing.CubicIn);
+                    view.FadeTo(animationStyle.ArrowEndOpacity(grafik.CurrBlindTyp), animationStyle.ArrowMs(grafik.CurrBlindTyp), Easing.CubicIn);
                 }
                 // Also updated when there is no move, so the same move drawn again after a null
                 // counts as new.

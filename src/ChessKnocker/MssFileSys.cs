@@ -40,8 +40,7 @@ namespace ChessKnocker {
             if (fullPath.EndsWith(".lvlx")) {
                 var str = ReadAllText(fullPath);
                 // A trailing "\r\n" yields an empty last element.
-                var result = str.Split("\r\n");
-                return result;
+                return str.Split("\r\n");
             } else {
                 return File.ReadAllLines(fullPath);
             }

@@ -665,7 +665,7 @@ public class MssLevelProvider
             {
               var x = sr.ReadToEnd();
               var xx = ShortenIfNeeded(x, flags, fileName);
-              MssFileSys.Instance.WriteAllText(destFile, xx, !(x != xx));
+              MssFileSys.Instance.WriteAllText(destFile, xx, x == xx);
             }
           }
         }
@@ -719,7 +719,7 @@ public class MssLevelProvider
     string uri = Path.Combine(MssLevelReader.GetFullTargetDirForBrett(brettNum), "names.txt");
     var ss = MssFileSys.Instance.ReadAllLines(uri);
     Dictionary<string, string> ret = new();
-    Li<Tuple<System.Text.RegularExpressions.Regex, String>> regexes = new();
+    Li<Tuple<System.Text.RegularExpressions.Regex, string>> regexes = new();
     foreach (string line in ss)
     {
       if (string.IsNullOrWhiteSpace(line))

@@ -81,8 +81,7 @@ namespace ChessKnocker
             string query =
                 $@"SELECT * FROM [DbGameData] WHERE White=? OR Black=?  
                 ORDER BY id DESC LIMIT {count} OFFSET {offset};";
-            var gds = await Database.QueryAsync<DbGameData>(query, player, player);
-            return gds;
+            return await Database.QueryAsync<DbGameData>(query, player, player);
         }
 
         public async Task<DbGameData?> GetGameDataAsync(int id)

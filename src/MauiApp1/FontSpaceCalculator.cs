@@ -140,7 +140,7 @@ namespace MauiApp1
                     YSpaceNeeded = ySpaceNeeded,
                     YSpaceAvailable = finalSpaceAvail
                 };
-                ExLogger.Instance.LogInfo($"FSC: QnLines={nQLines} ySpaceNeed={ySpaceNeeded} ySpaceAvail={finalSpaceAvail}");;
+                ExLogger.Instance.LogInfo($"FSC: QnLines={nQLines} ySpaceNeed={ySpaceNeeded} ySpaceAvail={finalSpaceAvail}");
                 ExLogger.Instance.LogInfo($"FSC: QF={finalFSd} TopMargin={fsp.TopMargin} TopBarHeight={fsp.TopBarHeightRequest}");
                 return fsp;
             }catch(Exception ex) {
@@ -295,7 +295,7 @@ namespace MauiApp1
             }
         }
 
-        private int GetNLinesOfChoice(FontSizeDef fChoices, IEnumerable<String> choices) {
+        private int GetNLinesOfChoice(FontSizeDef fChoices, IEnumerable<string> choices) {
             int nLinesOfChoice = 0;
             if (choices.Any()) {
                 // Only the longest choice in the row counts, because both choices of a row share
