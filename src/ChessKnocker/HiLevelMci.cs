@@ -123,7 +123,7 @@ namespace ChessKnocker
 
         public void SetAdvancedConfigFile(string filename)
         {
-            MssLevelProvider.CopyFileFromAssets(SubdirPlayers, filename, -5, null, 32);
+            MssLevelProvider.CopyFileFromAssets(SubdirPlayers, filename, -5, null, MssLevelProvider.CopyIfAppDateNewer);
             SetOption("AdvCfgDir", PlayersDir);
             SetOption("AdvCfgFile", filename);
         }
@@ -155,7 +155,7 @@ namespace ChessKnocker
                 this.basePath = basePath;
                 var configFile = Path.Combine(PlayersDir, "mc.cfg240309.json");
                 MadChessProgram._advancedConfigFilename = configFile;
-                MssLevelProvider.CopyFileFromAssets(SubdirPlayers, "mc.cfg240309.json", -5, null, 16);
+                MssLevelProvider.CopyFileFromAssets(SubdirPlayers, "mc.cfg240309.json", -5, null, MssLevelProvider.CopyOnlyIfLacking);
                 MadChessProgram.console = this;
                 // A background thread does not keep the process alive at exit.
                 uciThread = new Thread(MadChessProgram.MCMain) { Name = "UCI Asynchronous", IsBackground = true };

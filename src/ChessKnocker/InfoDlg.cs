@@ -77,7 +77,7 @@ namespace ChessKnocker
                     {   // border
                         bo = new Border()
                         {
-                            Padding = new Thickness(15.0),
+                            Padding = new Thickness(paddingInDiu),
                             StrokeThickness = 5,
                             Stroke = new SolidColorBrush(style.DialogEdgeColor),
                             WidthRequest = widthRequest
@@ -188,7 +188,7 @@ namespace ChessKnocker
                 }
                 // Converts the 15-unit border padding into field sizes; it counts top and bottom,
                 // hence 2 * delta.
-                var delta = 15.0 / middleFeldSize;
+                var delta = paddingInDiu / middleFeldSize;
                 var heightInFeldSize = viewsHeightInMiddleFeldSize + 2 * delta + (HasBottom ? bottomHeightInFeldSize : 0f);
                 // The top is computed from the full width, which centers the dialog vertically
                 // inside a square board area the size of the screen width.

@@ -44,7 +44,7 @@ namespace ChessKnocker {
             ChessWatch = new ChessWatch(zk);
             // A null FEN means the standard starting position.
             if (startPosFen == null) {
-                startPosFen = "rnbqkbnr/pppppppp/8/8/8/8/PPPPPPPP/RNBQKBNR w KQkq - 0 1";
+                startPosFen = ChessGame.StartFen;
             }
             Board = ChessGame.ChessGameFromFen(startPosFen);
             // The engine's side gets pers and the other side gets humanPers, so exactly one of

@@ -79,7 +79,7 @@ public class MssLevelProvider
     // other boards keep their progress.
     AddB0s([brettNum]);
     foreach (var lc in GetPossibleLevelCoords(brettNum).Where(lc => !IsDebugLevel(lc)))
-      states[lc] = 1;
+      states[lc] = LsFlags.Noch_nicht_geuebt;
   }
 
   public void OpenLevels(LevelCoords cursor)
@@ -90,7 +90,7 @@ public class MssLevelProvider
     {
       if (kvp.Value == MssLevel.STATE_OPEN_RED && kvp.Key.Brett == cursor.Brett) // close status not clicked level
       {
-        states[kvp.Key] = 1;
+        states[kvp.Key] = LsFlags.Noch_nicht_geuebt;
       }
     }
     // The loop opens one lowest unfinished level per file reached by a diagonal vector, until
@@ -115,7 +115,7 @@ public class MssLevelProvider
         // above the lowest unfinished level of the board.
         if (lowestUnfinishedInFile != null &&
           states.TryGetValue(lowestUnfinishedInFile, out var state) &&
-          state == 1 &&
+          state == LsFlags.Noch_nicht_geuebt &&
             (lowestUnfinishedInFile.FileRank.Y - refLevel.FileRank.Y < AppStyle.Current.MaxOpenLevelDiff))
         {
           states[lowestUnfinishedInFile] = MssLevel.STATE_OPEN_RED;
@@ -123,7 +123,7 @@ public class MssLevelProvider
         }
       }
     }
-    grafik.Assert(this.NumOpenLevels(cursor.Brett) <= 3, "");
+    grafik.Assert(this.NumOpenLevels(cursor.Brett) <= TargetNumOpenLevels, "");
     SetDebugLevelStates(cursor.Brett, MssLevel.STATE_OPEN_RED);
   }
 
@@ -284,7 +284,7 @@ public class MssLevelProvider
       for (Reihe r = (Reihe)(lowerLeft[1] - '1'); (int)r <= (upperRight[1] - '1'); r++)
       {
         ret = new LevelCoords(brett, new Feld(l, r));
-        states[ret] = 8;
+        states[ret] = LsFlags.Unlocked_by_WillKnow;
       }
     }
     return ret;
@@ -434,7 +434,7 @@ public class MssLevelProvider
         for (int r = 1; r <= 8; r++)
         {
           // this is needed so we recognize if a levelBase exists for this file
-          states[new LevelCoords(brettNum, "" + l + r)] = 1;
+          states[new LevelCoords(brettNum, "" + l + r)] = LsFlags.Noch_nicht_geuebt;
         }
       }
     }
@@ -523,7 +523,7 @@ public class MssLevelProvider
     if (!states.TryGetValue(lc, out var ret))
     {
       // Squares in rank 0 default to 0, all others to 1, when no state is stored.
-      ret = (lc.ToString().Last() == '0') ? 0 : 1; // for B0,
+      ret = (lc.ToString().Last() == '0') ? 0 : LsFlags.Noch_nicht_geuebt; // for B0,
     }
     Stopwatches.Stop("LP.State");
     return ret;
@@ -765,7 +765,7 @@ internal class LevelProviderLevelInfo : IMssLevelInfo
   /// <summary>
   /// States 8, 16 and 32 count as finished; MarkAsDone sets 8.
   /// </summary>
-  private static int[] finishedStates = new int[] { 8, 16, 32 };
+  private static int[] finishedStates = new int[] { LsFlags.Unlocked_by_WillKnow, LsFlags.Failed, 32 };
   private readonly MssLevelProvider levelProvider;
 
   public LevelProviderLevelInfo(MssLevelProvider lp, LevelCoords lc, string name)

@@ -253,7 +253,7 @@ internal class MssSpiel : IMssSpiel
         AddPunkte(punkte);
 
         // 8 marks a solved level and 16 a failed one.
-        brett!.LevelFinished(brett.Cursor, isSuccess ? 8 : 16);
+        brett!.LevelFinished(brett.Cursor, isSuccess ? LsFlags.Unlocked_by_WillKnow : LsFlags.Failed);
         State = MssState.AufgabeUndLevelFertig;
         return punkte;
     }

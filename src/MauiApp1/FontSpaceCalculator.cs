@@ -194,7 +194,7 @@ namespace MauiApp1
             get {
                 if(defaultFontForChoices == null) {
                     Question q = new Question(new WelrelorPuzzleBase("TR=0;C=0;TT=0;P=j-MoyXm,FRAGE:Weiß zog ...... Ist Schwarz matt oder sieht das bloß so aus?%\\\\y%\\\\i Ja, sieht man doch.%\\\\i Nein, \r\n                        Schwarz kann den Turm, der Schach gibt, schlagen.%\\\\i Nein, der König kann leicht ausweichen.\r\n                        %\\\\i Nein, Schwarz kann eine Figur dazwischen stellen.%\\\\z %^ANTWORT:a.%^Sachgebiet:matt, \r\n                        matt_gl%^Fen:8/R7/1p6/k1b5/P4p2/2P1p3/1P6/7K b - - 0 1%^Level:2%^Extra_2:  testmatt %",0));
-                    (int ySpaceOfQ, int nLinesOfQ) = GetYSpaceQuestion(openSans16, "Schwarz am Zug - " + q.Text, 5);
+                    (int ySpaceOfQ, int nLinesOfQ) = GetYSpaceQuestion(openSans16, "Schwarz am Zug - " + q.Text, defaultTopMargin);
                     defaultFontForChoices = semiCondensed;
                     int yChoices = 0;
                     foreach(FontSizeDef fsd in fontsWithWidth) {
@@ -238,7 +238,7 @@ namespace MauiApp1
                 this.FontSize = size;
                 // Sizes are relative to 14. A size of 16 gives SizeFaktor 16/14 ≈ 1.143, so
                 // OpenSans 16 ends up with a TotalWidthFaktor of about 1.248.
-                this.SizeFaktor = 1.0 * FontSize / 14;
+                this.SizeFaktor = 1.0 * FontSize / baseFontSize;
                 this.TotalWidthFaktor = this.SizeFaktor * WidthFaktor;
                 ThreeLinesPerfectHeightDiu = threeLinesPerfectHeight;
                 ThreeLinesMinHeightDiu = threeLinesMinHeight;
@@ -329,7 +329,7 @@ namespace MauiApp1
             return ySpaceChoicesPerLine;
         }
 
-        private Tuple<int, int> GetYSpaceQuestion(FontSizeDef fsd, string labelText, int topMargin = 5) {
+        private Tuple<int, int> GetYSpaceQuestion(FontSizeDef fsd, string labelText, int topMargin = defaultTopMargin) {
             // ySpaceQuestion ist der Platz für die Fragezeilen
             // topMargin ist der Platz über der Frage.
             // minLinesForChoices ist der Platz unter der Frage.
